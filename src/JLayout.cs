@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Lays its children in a single row across the full height. Width is shared by each child's
+/// LayoutElement flexibleWidth, or 1 if it has none.
+/// </summary>
+public class JLayout : UIBehaviour
+{
+    public int Spacing;
+
+    protected override void OnRectTransformDimensionsChange()
+    {
+        RectTransform rt = gameObject.GetComponent<RectTransform>();
+        rt.pivot = new Vector2(0, 1);
+        rt.anchorMin = new Vector2(0, 1);
+        rt.anchorMax = new Vector2(0, 1);
+
+        float width = rt.sizeDelta.x;
+        float height = rt.sizeDelta.y;
+        int num = transform.childCount;
+
+        float allWidth = 0;
+        for (int i = 0; i < num; ++i)
+        {
+            LayoutElement le = transform.GetChild(i).GetComponent<LayoutElement>();
+            float lw = le == null ? 1 : le.flexibleWidth;
+            allWidth += lw;
+        }
+
+        // remove space for the spacers
+        width -= Spacing * (num - 1);
+
+        float x = 0;
+        for (int i = 0; i < num; ++i)
+        {
+            Transform child = transform.GetChild(i);
+            RectTransform crt = child.GetComponent<RectTransform>();
+            LayoutElement le = child.GetComponent<LayoutElement>();
+
+            float lw = le == null ? 1 : le.flexibleWidth;
+
+            // For example, flexible widths of 1 and 3 over 400 give 100 and 300. If every weight
+            // is 0, this divides by zero.
+            float ow = width * lw / allWidth;
+
+            crt.pivot = new Vector2(0, 1);
+            crt.anchorMin = new Vector2(0, 1);
+            crt.anchorMax = new Vector2(0, 1);
+            crt.anchoredPosition = new Vector2(x, 0);
+            crt.sizeDelta = new Vector2(ow, height);
+
+            x += ow;
+            x += Spacing;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+[Serializable]
+public class MatchCreateMessage : CricketMessage
+{
+    public string clubId;
+
+
+    public MatchCreateMessage(Club club) : base(MATCH_CREATE)
+    {
+        // A null club sends a null clubId instead of throwing.
+        clubId = club == null ? (string) null : club.Id.ToString();
+    }
+}

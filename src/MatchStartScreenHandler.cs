@@ -1,0 +1,90 @@
+using UnityEngine;
+
+/// <summary>
+/// Counts loading steps until every expected reply has arrived, then opens the screen matching the
+/// match state.
+/// </summary>
+public class MatchStartScreenHandler : CricketMenu {
+    public override void OnStart()
+    {
+        Match match = GetSession().Match;
+
+        AddNetworkListener(MessageTypes.LOAD_CRICKETER_IMAGE, HandleCricketerImage);
+        AddNetworkListener(MessageTypes.MATCH_CREATE_SUCCESS, HandleMatchCreateSuccess);
+        AddNetworkListener(MessageTypes.MATCH_STATE, HandleMatchState);
+        AddNetworkListener(MessageTypes.MATCH_RESUME, HandleMatchResume);
+
+        // With no match in session the match is resumed from the server; one step is expected for
+        // the resume reply.
+        if (match == null)
+        {
+            AddLoadTotal(1);
+            SendMessage(new MatchResumeMessage());
+        }
+        else
+        {
+            AddLoadTotal(match.clubs[0].Cricketers.Count);
+            AddLoadTotal(match.clubs[1].Cricketers.Count);
+
+            SendMessage(new MatchReadyMessage());
+        }
+    }
+
+    void HandleMatchState(byte type, object o)
+    {
+        MatchStateMessage msg = (MatchStateMessage)o;
+        // States from MATCH to AUTO_REQUEST add one more expected load step before loading
+        // completes.
+        if (msg.state >= Match.MATCH && msg.state <= Match.AUTO_REQUEST)
+        {
+            AddLoadTotal(1);
+        }
+
+        AddLoadCount(1);
+    }
+
+    void HandleMatchResume(byte type, object o)
+    {
+        AddLoadCount(1);
+    }
+
+    void HandleMatchCreateSuccess(byte type, object o)
+    {
+        Match match = GetSession().Match;
+
+        // One image load is expected per cricketer of both clubs.
+        AddLoadTotal(match.clubs[0].Cricketers.Count);
+        AddLoadTotal(match.clubs[1].Cricketers.Count);
+    }
+
+    public void HandleCricketerImage(byte type, object data)
+    {
+        AddLoadCount(1);
+    }
+
+    public override void OnLoadingComplete()
+    {
+        Match match = GetSession().Match;
+
+
+
+        Main m = Main.Instance;
+        switch(match.state)
+        {
+        case Match.MATCH_ORDERS:
+        case Match.MATCH_ORDERS_RESPONSE:
+            m.SwitchMenu("MatchOrdersScreen");
+            break;
+        case Match.COIN_TOSS_CALL:
+            m.SwitchMenu("CoinTossCallScreen");
+            break;
+        case Match.COIN_TOSS_CHOICE:
+            m.SwitchMenu("CoinTossChoiceScreen");
+            break;
+        case Match.MATCH:
+        case Match.AUTO_REQUEST:
+            m.SwitchMenu("MatchScreen");
+            break;
+        }
+    }
+}

@@ -1,0 +1,88 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+public class NextFixtureMenuHandler : CricketMenu {
+
+    public TMP_Text MatchText;
+
+  
+    public Button AutoMatchButton;
+    public Button FullMatchButton;
+
+    public override void OnStart()
+    {
+        Game game = GetSession().Game;
+
+        AutoMatchButton.interactable = true;
+        FullMatchButton.interactable = true;
+
+        League ul = game.UserLeague;
+        Club uc = game.UserClub;
+
+        // The next fixture is the first in league order that has no match yet and involves the
+        // user's club, home or away.
+        Fixture fix = null;
+        foreach (Fixture f in ul.Fixtures)
+        {
+            if (f.MatchId == null)
+            {
+                if (f.HomeClubId == uc.Id)
+                {
+                    fix = f;
+                    break;
+                }
+
+                if (f.AwayClubId == uc.Id)
+                {
+                    fix = f;
+                    break;
+                }
+            }
+        }
+
+        // With no fixture left, no create listener is added, so the play buttons lead nowhere.
+        if (fix == null)
+        {
+            MatchText.text = "No matches remaining!";
+            return;
+        }
+
+        Club home = game.Clubs[fix.HomeClubId];
+        Club away = game.Clubs[fix.AwayClubId];
+
+        MatchText.text = home.Name + "\nversus\n" + away.Name;
+
+        AddNetworkListener(MessageTypes.MATCH_CREATE_SUCCESS, HandleMatchCreateSuccess);
+    }
+
+    void HandleMatchCreateSuccess(byte type, object o)
+    {
+        SwitchMenu("MatchStartScreen");
+    }
+
+    public void OnBackButton()
+    {
+        SwitchBack();
+    }
+    public void OnFullMatchButton()
+    {
+        DoMatch(false);
+    }
+
+    public void OnAutoMatchButton()
+    {
+        DoMatch(true);
+    }
+
+    void DoMatch(bool auto)
+    {
+        // Both buttons are disabled so only one match request is sent.
+        AutoMatchButton.interactable = false;
+        FullMatchButton.interactable = false;
+
+        NextFixtureMessage msg = new NextFixtureMessage();
+        msg.autoMatch = auto;
+        SendMessage(msg);
+
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine.Events;
+
+public class ResultDialog : Dialog
+{
+    public UnityEvent OnClick;
+    public TMP_Text Text;
+
+    internal void SetText(string debugText)
+    {
+        this.Text.text = debugText;
+    }
+
+    /// <summary>
+    /// Listeners run before the dialog closes.
+    /// </summary>
+    public void OnButton()
+    {
+        OnClick.Invoke();
+        this.OnClose();
+    }
+}

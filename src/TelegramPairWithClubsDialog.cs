@@ -1,0 +1,32 @@
+using UnityEngine;
+using TMPro;
+
+public class TelegramPairWithClubsDialog : Dialog
+{
+    public TMP_Text StatusText;
+
+    /// <summary>
+    /// The dialog closes when a reply of message type 79 comes back, whatever that reply holds.
+    /// </summary>
+    public void OnPair()
+    {
+        var session = Main.Instance.GetSession();
+        var m = new PairMessage();
+        m.token = session.GetPairToken();
+        var nm = NetworkManager.Instance;
+        nm.AddListener(79, this.HandlePairResult);
+        nm.SendMessage(m);
+    }
+
+    public void OnCancel()
+    {
+        // Cancelling throws away the pending pair token.
+        Main.Instance.GetSession().SetPairToken(null);
+        this.OnClose();
+    }
+
+    private void HandlePairResult(byte type, object o)
+    {
+        OnClose();
+    }
+}
