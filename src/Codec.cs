@@ -30,15 +30,17 @@ public abstract class Codec<O>
                 return HandleLoad();
         }
 
-        public void Save(O o)
+        public byte[] Save(O o)
         {
                 Stream = new MemoryStream();
                 GZipStream = new GZipStream(Stream, CompressionMode.Compress);
-                // Nothing here flushes or closes the gzip stream, so compressed bytes may not all
-                // reach Stream after HandleSave returns.
+                // Closing the writer flushes and closes the gzip stream, so every compressed byte
+                // is in Stream before it is returned.
                 Writer = new BinaryWriter(GZipStream, Encoding.UTF8);
 
                 HandleSave(o);
+                Writer.Close();
+                return Stream.ToArray();
         }
 
         public void WriteInteger(int value)

@@ -18,8 +18,8 @@ public class CreateAccountMenuHandler : CricketMenu
     /// </summary>
     public override void OnStart()
     {
-        AddNetworkListener(NetworkCommands.CREATE_USER, HandleCreateUserSuccess);
-        AddNetworkListener(NetworkCommands.CREATE_USER_FAILED, HandleCreateUserFail);
+        AddNetworkListener(CricketMessage.CREATE_USER_SUCCESS, HandleCreateUserSuccess);
+        AddNetworkListener(CricketMessage.CREATE_USER_FAIL, HandleCreateUserFail);
         Message.Clear();
         BackButton.interactable = true;
         CreateAccountButton.interactable = false;

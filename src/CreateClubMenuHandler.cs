@@ -20,7 +20,7 @@ public class CreateClubMenuHandler : CricketMenu
     /// </summary>
     public override void OnStart()
     {
-        AddNetworkListener(NetworkCommands.GAME_CREATE_RESULT, HandleGameCreateResult);
+        AddNetworkListener(CricketMessage.GAME_CREATE_RESULT, HandleGameCreateResult);
         Message.Clear();
         CreateClubButton.interactable = false;
         var session = Main.Instance.GetSession();

@@ -609,7 +609,7 @@ public class Session
         this.SelectedSlot = 0;
     }
 
-    public Material GetCricketerMaterial(Material baseMaterial, int id, int type)
+    public Material GetCricketerMaterial(Material baseMaterial, int id, int type = 0)
     {
         Material material = new Material(baseMaterial);
         material.mainTexture = this.GetCricketerTexture(id, type);

@@ -42,16 +42,16 @@ public class CricketerCard : MonoBehaviour
     {
         switch(skill)
         {
-            case Cricketer.SKILL_BATTER:
+            case Skill.BATTER:
                 SkillImage.material = BatterIcon;
                 break;
-            case Cricketer.SKILL_BOWLER:
+            case Skill.BOWLER:
                 SkillImage.material = BowlerIcon;
                 break;
-            case Cricketer.SKILL_FIELDER:
+            case Skill.FIELDER:
                 SkillImage.material = FielderIcon;
                 break;
-            case Cricketer.SKILL_WICKETKEEPER:
+            case Skill.WICKETKEEPER:
                 SkillImage.material = WicketkeeperIcon;
                 break;
         }
@@ -92,7 +92,7 @@ public class CricketerCard : MonoBehaviour
         Name.text = cricketer.Name;
         Highlight.enabled = false;
         // Every new cricketer starts in batter view and out of the team.
-        SetSkillView(Cricketer.SKILL_BATTER);
+        SetSkillView(Skill.BATTER);
         SetInTeam(false);
     }
 

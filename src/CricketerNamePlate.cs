@@ -52,7 +52,7 @@ public class CricketerNamePlate : MonoBehaviour
         barRect = PowerBar.GetComponent<RectTransform>();
         barWidth = barRect.rect.width;
         barHeight = barRect.rect.height;
-        skillView = Cricketer.SKILL_BATTER;
+        skillView = Skill.BATTER;
         slot = SLOT_NONE;
         isInteractable = true;
     }

@@ -39,7 +39,7 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     /// </summary>
     public void Load()
     {
-        skillView = Cricketer.SKILL_BATTER;
+        skillView = Skill.BATTER;
 
         namePlateSize = NamePlate.GetComponent<RectTransform>().sizeDelta;
         slotIconWidth = SlotIcon.GetComponent<RectTransform>().sizeDelta.x;

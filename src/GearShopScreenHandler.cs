@@ -16,7 +16,7 @@ public class GearShopScreenHandler : CricketMenu
         GearShop.Begin();
         var session = GetSession();
         GearShop.UpdateAssets(session.Assets);
-        AddNetworkListener(NetworkCommands.IN_APP_PURCHASE_RESULT,
+        AddNetworkListener(CricketMessage.IN_APP_PURCHASE_RESULT,
             OnInAppPurchaseResult);
     }
 

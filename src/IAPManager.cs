@@ -25,7 +25,7 @@ public class IAPManager : MonoBehaviour, IDetailedStoreListener
     public async void Awake()
     {
         Instance = this;
-        NetworkManager.Instance.AddListener(MessageTypes.InAppPurchaseResult, OnInAppPurchaseResultMessage);
+        NetworkManager.Instance.AddListener(CricketMessage.IN_APP_PURCHASE_RESULT, OnInAppPurchaseResultMessage);
 
         var deserializer = new PayloadDeserializer();
         this.appleAuthManager = new AppleAuthManager(deserializer);
@@ -86,7 +86,7 @@ public class IAPManager : MonoBehaviour, IDetailedStoreListener
                     Debug.Log("Sign-in with Apple successfully done.");
                     // Send JWToken and authorization code to server
                     var msg = new LoginMessage();
-                    msg.authType = (byte) RemoteUser.AuthenticationTye.Apple;
+                    msg.authType = (byte) AuthTypes.Apple;
                     msg.identity = idToken;
                     msg.authorization = authorizationCode;
                     NetworkManager.Instance.SendMessage(msg);

@@ -75,7 +75,7 @@ public class LeagueTableScreenHandler : CricketMenu
             Table.SetCell(5, FormatScore(c.ForScore));
             Table.SetCell(6, FormatScore(c.AgainstScore));
         }
-        AddNetworkListener(NetworkCommands.NEXT_SEASON_RESULT, HandleNextSeasonResult);
+        AddNetworkListener(CricketMessage.NEXT_SEASON_RESULT, HandleNextSeasonResult);
     }
 
     private void HandleNextSeasonResult(byte type, object o)

@@ -12,7 +12,7 @@ public class LoginMenuHandler : CricketMenu
 
     public override void OnStart()
     {
-        AddNetworkListener(NetworkCommands.LOGIN_RESULT, HandleLoginResult);
+        AddNetworkListener(CricketMessage.LOGIN_RESULT, HandleLoginResult);
         // With a remembered email, focus starts on the password field.
         EmailField.text = PlayerPrefs.GetString("email");
         if (EmailField.text != "")

@@ -8,7 +8,7 @@ public class MainMenuHandler : CricketMenu
 
     public override void OnStart()
     {
-        AddNetworkListener(NetworkCommands.LOGIN_RESULT, HandleLoginResult);
+        AddNetworkListener(CricketMessage.LOGIN_RESULT, HandleLoginResult);
         // Apple login only appears where IAPManager reports support; the test login button is
         // always hidden.
         bool appleLoginSupported = IAPManager.Instance.IsLoginToAppleSupported();

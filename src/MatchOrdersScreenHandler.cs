@@ -29,7 +29,7 @@ public class MatchOrdersScreenHandler : CricketMenu
         if (session.Match == null)
         {
             var game = session.Game;
-            AddNetworkListener(NetworkCommands.CRICKETER_IMAGE, HandleCricketerImage);
+            AddNetworkListener(CricketMessage.CRICKETER_IMAGE, HandleCricketerImage);
             // Loading completes once one CRICKETER_IMAGE message has arrived for each cricketer in
             // the user's club.
             AddLoadTotal(game.UserClub.Cricketers.Count);
@@ -39,8 +39,8 @@ public class MatchOrdersScreenHandler : CricketMenu
         }
         else
         {
-            AddNetworkListener(NetworkCommands.MATCH_END, HandleMatchEnd);
-            AddNetworkListener(NetworkCommands.GAME_DATA, HandleGameData);
+            AddNetworkListener(CricketMessage.MATCH_END, HandleMatchEnd);
+            AddNetworkListener(CricketMessage.GAME_DATA, HandleGameData);
             GoButton.gameObject.SetActive(true);
             BackButton.gameObject.SetActive(false);
         }

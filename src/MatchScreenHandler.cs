@@ -151,20 +151,20 @@ public class MatchScreenHandler : CricketMenu {
         // bowling, winner and auto-request checks all compare against it.
         myTeam = match.clubs[0].Id == session.Game.UserClub.Id ? 0 : 1;
 
-		AddNetworkListener(MessageTypes.ALL_OVER_COMPLETE, HandleInningsEnd);
-		AddNetworkListener(MessageTypes.OVER_COMPLETE, HandleOverEnd);
-		AddNetworkListener(MessageTypes.MATCH_COMPLETE, HandleMatchEnd);
-		AddNetworkListener(MessageTypes.GAME_DATA, HandleGameData);
+		AddNetworkListener(CricketMessage.INNINGS_END, HandleInningsEnd);
+		AddNetworkListener(CricketMessage.OVER_END, HandleOverEnd);
+		AddNetworkListener(CricketMessage.MATCH_END, HandleMatchEnd);
+		AddNetworkListener(CricketMessage.GAME_DATA, HandleGameData);
 
-		AddNetworkListener(MessageTypes.MATCH_AUTO_REQUEST, HandleAutoMatchRequest);
-        AddNetworkListener(MessageTypes.MATCH_AUTO_RESPONSE, HandleAutoMatchResponse);
+		AddNetworkListener(CricketMessage.MATCH_AUTO_REQUEST, HandleAutoMatchRequest);
+        AddNetworkListener(CricketMessage.MATCH_AUTO_RESPONSE, HandleAutoMatchResponse);
 
-        AddNetworkListener(MessageTypes.DELIVERY, HandleDelivery);
-        AddNetworkListener(MessageTypes.SUPER_OVER, HandleSuperOver);
+        AddNetworkListener(CricketMessage.DELIVERY, HandleDelivery);
+        AddNetworkListener(CricketMessage.SUPER_OVER, HandleSuperOver);
 
-        AddNetworkListener(MessageTypes.COMMENTARY, HandleCommentary);
+        AddNetworkListener(CricketMessage.COMMENTARY, HandleCommentary);
 
-        AddNetworkListener(MessageTypes.INAPP_PURCHASE_RESULT, HandleInAppPurchaseResult);
+        AddNetworkListener(CricketMessage.IN_APP_PURCHASE_RESULT, HandleInAppPurchaseResult);
 
         // Listeners are registered before the ready message so no reply is missed.
         SendMessage(new MatchReadyMessage());
@@ -219,7 +219,7 @@ public class MatchScreenHandler : CricketMenu {
 
         // A match restored during a pending auto-play request reopens the matching dialog: the
         // requester waits, the opponent is asked.
-        if (match.state == Match.AUTO_REQUEST)
+        if (match.state == Match.STATE_AUTO_MATCH_REQUEST)
         {
             if (match.autoMatchRequestTeam == myTeam)
             {
@@ -1014,7 +1014,7 @@ public class MatchScreenHandler : CricketMenu {
 
         UpdateScore();
 
-        if (matchEndMessage.endType == MatchEndMessage.NORMAL_END)
+        if (matchEndMessage.endType == Match.MATCH_END_WIN)
         {
             if (matchEndMessage.winningTeam == myTeam)
             {
@@ -1027,7 +1027,7 @@ public class MatchScreenHandler : CricketMenu {
                 SoundManager.Instance.MusicPlay(LoseMusic);
             }
         }
-        else if (matchEndMessage.endType == MatchEndMessage.FORFEIT_END)
+        else if (matchEndMessage.endType == Match.MATCH_END_FORFEIT)
         {
             if (matchEndMessage.winningTeam == myTeam)
             {

@@ -9,10 +9,10 @@ public class MatchStartScreenHandler : CricketMenu {
     {
         Match match = GetSession().Match;
 
-        AddNetworkListener(MessageTypes.LOAD_CRICKETER_IMAGE, HandleCricketerImage);
-        AddNetworkListener(MessageTypes.MATCH_CREATE_SUCCESS, HandleMatchCreateSuccess);
-        AddNetworkListener(MessageTypes.MATCH_STATE, HandleMatchState);
-        AddNetworkListener(MessageTypes.MATCH_RESUME, HandleMatchResume);
+        AddNetworkListener(CricketMessage.CRICKETER_IMAGE, HandleCricketerImage);
+        AddNetworkListener(CricketMessage.MATCH_CREATE_SUCCESS, HandleMatchCreateSuccess);
+        AddNetworkListener(CricketMessage.MATCH_STATE, HandleMatchState);
+        AddNetworkListener(CricketMessage.MATCH_RESUME, HandleMatchResume);
 
         // With no match in session the match is resumed from the server; one step is expected for
         // the resume reply.
@@ -35,7 +35,7 @@ public class MatchStartScreenHandler : CricketMenu {
         MatchStateMessage msg = (MatchStateMessage)o;
         // States from MATCH to AUTO_REQUEST add one more expected load step before loading
         // completes.
-        if (msg.state >= Match.MATCH && msg.state <= Match.AUTO_REQUEST)
+        if (msg.state >= Match.STATE_PLAY && msg.state <= Match.STATE_AUTO_MATCH_REQUEST)
         {
             AddLoadTotal(1);
         }
@@ -71,18 +71,18 @@ public class MatchStartScreenHandler : CricketMenu {
         Main m = Main.Instance;
         switch(match.state)
         {
-        case Match.MATCH_ORDERS:
-        case Match.MATCH_ORDERS_RESPONSE:
+        case Match.STATE_START:
+        case Match.STATE_ORDERS:
             m.SwitchMenu("MatchOrdersScreen");
             break;
-        case Match.COIN_TOSS_CALL:
+        case Match.STATE_COIN_TOSS_CALL:
             m.SwitchMenu("CoinTossCallScreen");
             break;
-        case Match.COIN_TOSS_CHOICE:
+        case Match.STATE_COIN_TOSS_CHOOSE:
             m.SwitchMenu("CoinTossChoiceScreen");
             break;
-        case Match.MATCH:
-        case Match.AUTO_REQUEST:
+        case Match.STATE_PLAY:
+        case Match.STATE_AUTO_MATCH_REQUEST:
             m.SwitchMenu("MatchScreen");
             break;
         }

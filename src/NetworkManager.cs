@@ -73,62 +73,62 @@ public class NetworkManager : MonoBehaviour  {
 		listeners=new NetworkCallback[MAX_TYPES];
 		disabled=false;
 		loginError=null;
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_LOGIN]="LOGIN";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_LOGIN_RESULT]="LOGIN_RESULT";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_SESSION_CREATE]="SESSION_CREATE";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_SESSION_CREATE_SUCCESS]="SESSION_CREATE_SUCCESS";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_SESSION_RESUME]="SESSION_RESUME";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_SESSION_RESUME_RESULT]="SESSION_RESUME_RESULT";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_SESSION_DESTROY]="SESSION_DESTROY";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_CREATE_USER]="CREATE_USER";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_CREATE_USER_SUCCESS]="CREATE_USER_SUCCESS";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_CREATE_USER_FAIL]="CREATE_USER_FAIL";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_SESSION_INFO]="SESSION_INFO";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_GAME_CREATE]="GAME_CREATE";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_GAME_CREATE_RESULT]="GAME_CREATE_RESULT";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_PING]="PING";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_LOAD_SQUAD]="LOAD_SQUAD";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_UPDATE_TEAM]="UPDATE_TEAM";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_USE_POWER_UP]="USE_POWER_UP";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_REWARD]="REWARD";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_MATCH_CREATE]="MATCH_CREATE";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_MATCH_CREATE_SUCCESS]="MATCH_CREATE_SUCCESS";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_MATCH_STATE]="MATCH_STATE";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_MATCH_FORFEIT]="MATCH_FORFEIT";
-        type_names[(byte)MessageTypes.MESSAGE_TYPE_MATCH_END]="MATCH_END";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_MATCH_RESUME]="MATCH_RESUME";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_MATCH_AUTO_REQUEST]="MATCH_AUTO_REQUEST";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_MATCH_AUTO_RESPONSE]="MATCH_AUTO_RESPONSE";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_NEXT_FIXTURE]="NEXT_FIXTURE";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_NEXT_SEASON]="NEXT_SEASON";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_NEXT_SEASON_RESULT]="NEXT_SEASON_RESULT";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_COIN_TOSS_CALL]="COIN_TOSS_CALL";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_COIN_TOSS_RESULT]="COIN_TOSS_RESULT";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_COIN_TOSS_CHOICE]="COIN_TOSS_CHOICE";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_INNINGS_START]="INNINGS_START";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_CRICKETER_IMAGE]="CRICKETER_IMAGE";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_OVER_START]="OVER_START";
+		type_names[(byte)CricketMessage.LOGIN]="LOGIN";
+		type_names[(byte)CricketMessage.LOGIN_RESULT]="LOGIN_RESULT";
+		type_names[(byte)CricketMessage.SESSION_CREATE]="SESSION_CREATE";
+		type_names[(byte)CricketMessage.SESSION_CREATE_SUCCESS]="SESSION_CREATE_SUCCESS";
+		type_names[(byte)CricketMessage.SESSION_RESUME]="SESSION_RESUME";
+		type_names[(byte)CricketMessage.SESSION_RESUME_RESULT]="SESSION_RESUME_RESULT";
+		type_names[(byte)CricketMessage.SESSION_DESTROY]="SESSION_DESTROY";
+		type_names[(byte)CricketMessage.CREATE_USER]="CREATE_USER";
+		type_names[(byte)CricketMessage.CREATE_USER_SUCCESS]="CREATE_USER_SUCCESS";
+		type_names[(byte)CricketMessage.CREATE_USER_FAIL]="CREATE_USER_FAIL";
+		type_names[(byte)CricketMessage.SESSION_INFO]="SESSION_INFO";
+		type_names[(byte)CricketMessage.GAME_CREATE]="GAME_CREATE";
+		type_names[(byte)CricketMessage.GAME_CREATE_RESULT]="GAME_CREATE_RESULT";
+		type_names[(byte)CricketMessage.PING]="PING";
+		type_names[(byte)CricketMessage.LOAD_SQUAD]="LOAD_SQUAD";
+		type_names[(byte)CricketMessage.UPDATE_TEAM]="UPDATE_TEAM";
+		type_names[(byte)CricketMessage.USE_POWER_UP]="USE_POWER_UP";
+		type_names[(byte)CricketMessage.REWARD]="REWARD";
+		type_names[(byte)CricketMessage.MATCH_CREATE]="MATCH_CREATE";
+		type_names[(byte)CricketMessage.MATCH_CREATE_SUCCESS]="MATCH_CREATE_SUCCESS";
+		type_names[(byte)CricketMessage.MATCH_STATE]="MATCH_STATE";
+		type_names[(byte)CricketMessage.MATCH_FORFEIT]="MATCH_FORFEIT";
+        type_names[(byte)CricketMessage.MATCH_END]="MATCH_END";
+		type_names[(byte)CricketMessage.MATCH_RESUME]="MATCH_RESUME";
+		type_names[(byte)CricketMessage.MATCH_AUTO_REQUEST]="MATCH_AUTO_REQUEST";
+		type_names[(byte)CricketMessage.MATCH_AUTO_RESPONSE]="MATCH_AUTO_RESPONSE";
+		type_names[(byte)CricketMessage.NEXT_FIXTURE]="NEXT_FIXTURE";
+		type_names[(byte)CricketMessage.NEXT_SEASON]="NEXT_SEASON";
+		type_names[(byte)CricketMessage.NEXT_SEASON_RESULT]="NEXT_SEASON_RESULT";
+		type_names[(byte)CricketMessage.COIN_TOSS_CALL]="COIN_TOSS_CALL";
+		type_names[(byte)CricketMessage.COIN_TOSS_RESULT]="COIN_TOSS_RESULT";
+		type_names[(byte)CricketMessage.COIN_TOSS_CHOICE]="COIN_TOSS_CHOICE";
+		type_names[(byte)CricketMessage.INNINGS_START]="INNINGS_START";
+		type_names[(byte)CricketMessage.CRICKETER_IMAGE]="CRICKETER_IMAGE";
+		type_names[(byte)CricketMessage.OVER_START]="OVER_START";
 		// INNINGS_START is also set above; the second write stores the same name.
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_INNINGS_START]="INNINGS_START";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_INNINGS_END]="INNINGS_END";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_DELIVERY_END]="DELIVERY_END";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_BOWL]="BOWL";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_DELIVERY]="DELIVERY";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_DELIVERY_START]="DELIVERY_START";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_BATTER_READY]="BATTER_READY";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_MATCH_READY]="MATCH_READY";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_OVER_END]="OVER_END";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_COMMENTARY]="COMMENTARY";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_SUPER_OVER]="SUPER_OVER";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_IN_APP_PURCHASE]="IN_APP_PURCHASE";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_IN_APP_PURCHASE_RESULT]="IN_APP_PURCHASE_RESULT";
-		type_names[(byte)MessageTypes.MESSAGE_TYPE_GAME_DATA]="GAME_DATA";
-        type_names[(byte)MessageTypes.MESSAGE_TYPE_COSTS]="COSTS";
-        type_names[(byte)MessageTypes.MESSAGE_TYPE_UPGRADE_SKILL]="UPGRADE_SKILL";
-        type_names[(byte)MessageTypes.MESSAGE_TYPE_CRICKETER_UPDATE_NAME]="CRICKETER_UPDATE_NAME";
-        type_names[(byte)MessageTypes.MESSAGE_TYPE_STATISTICS_MATCH]="STATISTICS_MATCH";
-        type_names[(byte)MessageTypes.MESSAGE_TYPE_NOTIFICATION_PERMISSION]="NOTIFICATION_PERMISSION";
-        type_names[(byte)MessageTypes.MESSAGE_TYPE_FOCUS]="FOCUS";
+		type_names[(byte)CricketMessage.INNINGS_START]="INNINGS_START";
+		type_names[(byte)CricketMessage.INNINGS_END]="INNINGS_END";
+		type_names[(byte)CricketMessage.DELIVERY_END]="DELIVERY_END";
+		type_names[(byte)CricketMessage.BOWL]="BOWL";
+		type_names[(byte)CricketMessage.DELIVERY]="DELIVERY";
+		type_names[(byte)CricketMessage.DELIVERY_START]="DELIVERY_START";
+		type_names[(byte)CricketMessage.BATTER_READY]="BATTER_READY";
+		type_names[(byte)CricketMessage.MATCH_READY]="MATCH_READY";
+		type_names[(byte)CricketMessage.OVER_END]="OVER_END";
+		type_names[(byte)CricketMessage.COMMENTARY]="COMMENTARY";
+		type_names[(byte)CricketMessage.SUPER_OVER]="SUPER_OVER";
+		type_names[(byte)CricketMessage.IN_APP_PURCHASE]="IN_APP_PURCHASE";
+		type_names[(byte)CricketMessage.IN_APP_PURCHASE_RESULT]="IN_APP_PURCHASE_RESULT";
+		type_names[(byte)CricketMessage.GAME_DATA]="GAME_DATA";
+        type_names[(byte)CricketMessage.COSTS]="COSTS";
+        type_names[(byte)CricketMessage.UPGRADE_SKILL]="UPGRADE_SKILL";
+        type_names[(byte)CricketMessage.CRICKETER_UPDATE_NAME]="CRICKETER_UPDATE_NAME";
+        type_names[(byte)CricketMessage.STATISTICS_MATCH]="STATISTICS_MATCH";
+        type_names[(byte)CricketMessage.NOTIFICATION_PERMISSION]="NOTIFICATION_PERMISSION";
+        type_names[(byte)CricketMessage.FOCUS]="FOCUS";
 	}
 	
 	/// <summary>
@@ -314,170 +314,170 @@ public class NetworkManager : MonoBehaviour  {
 		Session session=Main.Instance.GetSession();
 		
 		switch (type) {
-			case (byte)MessageTypes.MESSAGE_TYPE_SESSION_CREATE_SUCCESS:
+			case (byte)CricketMessage.SESSION_CREATE_SUCCESS:
 				SessionCreateSuccessMessage sessionCreateSuccessMessage=JsonConvert.DeserializeObject<SessionCreateSuccessMessage>(str);
 				Main.Instance.OnSessionCreateSuccess(sessionCreateSuccessMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_SESSION_RESUME_RESULT:
+			case (byte)CricketMessage.SESSION_RESUME_RESULT:
 				SessionResumeResultMessage sessionResumeResultMessage=JsonConvert.DeserializeObject<SessionResumeResultMessage>(str);
 				Main.Instance.OnSessionResumeResult(sessionResumeResultMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_LOGIN_RESULT:
+			case (byte)CricketMessage.LOGIN_RESULT:
 				LoginResultMessage loginResultMessage=JsonConvert.DeserializeObject<LoginResultMessage>(str);
 				HandleCallback(loginResultMessage);
 				// The callback runs before session start, so listeners see the result before
 				// loggedIn can change.
 				HandleSessionStart();
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_CREATE_USER_SUCCESS:
+			case (byte)CricketMessage.CREATE_USER_SUCCESS:
 				// The order is the reverse of LOGIN_RESULT: session start happens before the
 				// listener callback.
 				HandleSessionStart();
 				CreateUserSuccessMessage createUserSuccessMessage=JsonConvert.DeserializeObject<CreateUserSuccessMessage>(str);
 				HandleCallback(createUserSuccessMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_CREATE_USER_FAIL:
+			case (byte)CricketMessage.CREATE_USER_FAIL:
 				HandleCallback(JsonConvert.DeserializeObject<CreateUserFailMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_GAME_CREATE_RESULT:
+			case (byte)CricketMessage.GAME_CREATE_RESULT:
 				HandleCallback(JsonConvert.DeserializeObject<GameCreateResultMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_MATCH_CREATE_SUCCESS:
+			case (byte)CricketMessage.MATCH_CREATE_SUCCESS:
 				MatchCreateSuccessMessage matchCreateSuccessMessage=JsonConvert.DeserializeObject<MatchCreateSuccessMessage>(str);
 				session.HandleMatchCreateSuccess(matchCreateSuccessMessage);
 				HandleCallback(matchCreateSuccessMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_SESSION_INFO:
+			case (byte)CricketMessage.SESSION_INFO:
 				SessionInfoMessage sessionInfoMessage=JsonConvert.DeserializeObject<SessionInfoMessage>(str);
 				session.HandleSessionInfo(sessionInfoMessage);
                 HandleCallback(sessionInfoMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_MATCH_STATE:
+			case (byte)CricketMessage.MATCH_STATE:
 				MatchStateMessage matchStateMessage=JsonConvert.DeserializeObject<MatchStateMessage>(str);
 				session.Match.HandleMatchState(matchStateMessage);
 				HandleCallback(matchStateMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_MATCH_RESUME:
+			case (byte)CricketMessage.MATCH_RESUME:
 				MatchResumeMessage matchResumeMessage=JsonConvert.DeserializeObject<MatchResumeMessage>(str);
 				HandleCallback(matchResumeMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_COIN_TOSS_RESULT:
+			case (byte)CricketMessage.COIN_TOSS_RESULT:
 				HandleCallback(JsonConvert.DeserializeObject<CoinTossResultMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_COIN_TOSS_CHOICE:
+			case (byte)CricketMessage.COIN_TOSS_CHOICE:
 				HandleCallback(JsonConvert.DeserializeObject<CoinTossChoiceMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_INNINGS_START:
+			case (byte)CricketMessage.INNINGS_START:
 				InningsStartMessage inningsStartMessage=JsonConvert.DeserializeObject<InningsStartMessage>(str);
 				session.Match.HandleInningsStart(inningsStartMessage);
 				HandleCallback(inningsStartMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_CRICKETER_IMAGE:
+			case (byte)CricketMessage.CRICKETER_IMAGE:
 				CricketerImageMessage cricketerImageMessage=JsonConvert.DeserializeObject<CricketerImageMessage>(str);
 				session.HandleCricketerImage(cricketerImageMessage, data);
 				HandleCallback(cricketerImageMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_OVER_START:
+			case (byte)CricketMessage.OVER_START:
 				OverStartMessage overStartMessage=JsonConvert.DeserializeObject<OverStartMessage>(str);
 				session.Match.HandleOverStart(overStartMessage);
 				HandleCallback(overStartMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_OVER_END:
+			case (byte)CricketMessage.OVER_END:
 				HandleCallback(JsonConvert.DeserializeObject<OverEndMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_NEXT_FIXTURE:
+			case (byte)CricketMessage.NEXT_FIXTURE:
 				HandleCallback(JsonConvert.DeserializeObject<NextFixtureMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_NEXT_SEASON_RESULT:
+			case (byte)CricketMessage.NEXT_SEASON_RESULT:
 				NextSeasonResultMessage nextSeasonResultMessage=JsonConvert.DeserializeObject<NextSeasonResultMessage>(str);
 				HandleCallback(nextSeasonResultMessage);
 				// Listeners are called before the session applies the result, unlike most cases
 				// here.
 				session.HandleNextSeasonResult(nextSeasonResultMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_LOAD_SQUAD:
+			case (byte)CricketMessage.LOAD_SQUAD:
 				HandleCallback(JsonConvert.DeserializeObject<LoadSquadMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_UPGRADE_SKILL:
+			case (byte)CricketMessage.UPGRADE_SKILL:
 				HandleCallback(JsonConvert.DeserializeObject<UpgradeSkillMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_GAME_DATA:
+			case (byte)CricketMessage.GAME_DATA:
 				GameDataMessage gameDataMessage=JsonConvert.DeserializeObject<GameDataMessage>(str);
 				session.HandleGameData(gameDataMessage, data);
 				HandleCallback(gameDataMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_BOWL:
+			case (byte)CricketMessage.BOWL:
 				HandleCallback(JsonConvert.DeserializeObject<BowlMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_DELIVERY:
+			case (byte)CricketMessage.DELIVERY:
 				DeliveryMessage deliveryMessage=JsonConvert.DeserializeObject<DeliveryMessage>(str);
 				session.Match.HandleDelivery(deliveryMessage);
 				HandleCallback(deliveryMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_DELIVERY_START:
+			case (byte)CricketMessage.DELIVERY_START:
 				DeliveryStartMessage deliveryStartMessage=JsonConvert.DeserializeObject<DeliveryStartMessage>(str);
 				session.Match.HandleDeliveryStart(deliveryStartMessage);
 				HandleCallback(deliveryStartMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_MATCH_READY:
+			case (byte)CricketMessage.MATCH_READY:
 				HandleCallback(JsonConvert.DeserializeObject<MatchReadyMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_COMMENTARY:
+			case (byte)CricketMessage.COMMENTARY:
 				HandleCallback(JsonConvert.DeserializeObject<CommentaryMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_BATTER_READY:
+			case (byte)CricketMessage.BATTER_READY:
 				BatterReadyMessage batterReadyMessage=JsonConvert.DeserializeObject<BatterReadyMessage>(str);
 				session.Match.HandleBatterReady(batterReadyMessage);
 				HandleCallback(batterReadyMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_PING:
+			case (byte)CricketMessage.PING:
 				HandlePing();
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_INNINGS_END:
+			case (byte)CricketMessage.INNINGS_END:
 				HandleCallback(JsonConvert.DeserializeObject<InningsEndMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_DELIVERY_END:
+			case (byte)CricketMessage.DELIVERY_END:
 				HandleCallback(JsonConvert.DeserializeObject<DeliveryEndMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_MATCH_END:
+			case (byte)CricketMessage.MATCH_END:
 				MatchEndMessage matchEndMessage=JsonConvert.DeserializeObject<MatchEndMessage>(str);
 				session.Match.HandleMatchEnd(matchEndMessage);
 				HandleCallback(matchEndMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_SUPER_OVER:
+			case (byte)CricketMessage.SUPER_OVER:
 				HandleCallback(JsonConvert.DeserializeObject<SuperOverMessage>(str));
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_IN_APP_PURCHASE_RESULT:
+			case (byte)CricketMessage.IN_APP_PURCHASE_RESULT:
 				InAppPurchaseResultMessage inAppPurchaseResultMessage=JsonConvert.DeserializeObject<InAppPurchaseResultMessage>(str);
 				session.HandleInAppPurchaseResult(inAppPurchaseResultMessage);
 				HandleCallback(inAppPurchaseResultMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_REWARD:
+			case (byte)CricketMessage.REWARD:
 				RewardMessage rewardMessage=JsonConvert.DeserializeObject<RewardMessage>(str);
 				session.HandleReward(rewardMessage);
 				HandleCallback(rewardMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_COSTS:
+			case (byte)CricketMessage.COSTS:
 				CostsMessage costsMessage=JsonConvert.DeserializeObject<CostsMessage>(str);
 				session.HandleCosts(costsMessage);
 				HandleCallback(costsMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_MATCH_AUTO_REQUEST:
+			case (byte)CricketMessage.MATCH_AUTO_REQUEST:
 				MatchAutoRequestMessage matchAutoRequestMessage=JsonConvert.DeserializeObject<MatchAutoRequestMessage>(str);
 				session.Match.HandleMatchAutoRequest(matchAutoRequestMessage);
 				HandleCallback(matchAutoRequestMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_MATCH_AUTO_RESPONSE:
+			case (byte)CricketMessage.MATCH_AUTO_RESPONSE:
 				MatchAutoResponseMessage matchAutoResponseMessage=JsonConvert.DeserializeObject<MatchAutoResponseMessage>(str);
 				session.Match.HandleMatchAutoResponse(matchAutoResponseMessage);
 				HandleCallback(matchAutoResponseMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_STATISTICS_MATCH:
+			case (byte)CricketMessage.STATISTICS_MATCH:
 				StatisticsMatchMessage statisticsMatchMessage=JsonConvert.DeserializeObject<StatisticsMatchMessage>(str);
 				session.Match.HandleStatisticsMatch(statisticsMatchMessage);
 				HandleCallback(statisticsMatchMessage);
 				break;
-			case (byte)MessageTypes.MESSAGE_TYPE_PAIR_RESULT:
+			case (byte)CricketMessage.PAIR_RESULT:
                 PairResultMessage pairResultMessage = JsonConvert.DeserializeObject<PairResultMessage>(str);
                 DeepLinkManager.Instance.HandlePairResult(pairResultMessage);
                 HandleCallback(pairResultMessage);
@@ -683,7 +683,9 @@ internal class WebSocketMessageTransport : IMessageTransport {
 		
 		writer.Flush();
 		stream.Position=0;
-		writeQueue.Enqueue(WebSocketSharp.Ext.ReadBytes(stream, count));
+		byte []packet=new byte[count];
+		stream.ReadExactly(packet);
+		writeQueue.Enqueue(packet);
 		// Clearing the reused stream keeps each queued packet to just one message.
 		stream.SetLength(0);
 	}

@@ -52,7 +52,7 @@ public class NextFixtureMenuHandler : CricketMenu {
 
         MatchText.text = home.Name + "\nversus\n" + away.Name;
 
-        AddNetworkListener(MessageTypes.MATCH_CREATE_SUCCESS, HandleMatchCreateSuccess);
+        AddNetworkListener(CricketMessage.MATCH_CREATE_SUCCESS, HandleMatchCreateSuccess);
     }
 
     void HandleMatchCreateSuccess(byte type, object o)

@@ -35,7 +35,7 @@ public class PortraitMenuHandler : CricketMenu
                 LoadCricketer();
                 // A server image reply reloads the cricketer, so a reset from OnResetButton shows
                 // the new texture.
-                AddNetworkListener((byte)ServerMessage.CRICKETER_IMAGE, HandleCricketerImage);
+                AddNetworkListener((byte)CricketMessage.CRICKETER_IMAGE, HandleCricketerImage);
         }
 
         void LoadCricketer()

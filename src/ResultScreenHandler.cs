@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using CricketSwipe;
 using UnityEngine.Purchasing.Extension;
 
 /// <summary>

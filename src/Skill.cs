@@ -61,7 +61,7 @@ public class CoinTossCallScreenHandler : CricketMenu
         SoundManager.Instance.MusicPlay(this.Music);
         SendMessage(new MatchReadyMessage());
         
-        AddNetworkListener(MessageType.COINTOSS_RESULT, CoinTossResultCallback);
+        AddNetworkListener(CricketMessage.COIN_TOSS_RESULT, CoinTossResultCallback);
 
         SetState();
     }
@@ -143,8 +143,8 @@ public class CoinTossChoiceScreenHandler : CricketMenu
     {   
         Session session = GetSession();
         Game game = session.Game;
-        AddNetworkListener(MessageType.COIN_TOSS_CHOICE, HandleCoinTossChoice);
-        AddNetworkListener(MessageType.MATCH_READY, HandleMatchReady);
+        AddNetworkListener(CricketMessage.COIN_TOSS_CHOICE, HandleCoinTossChoice);
+        AddNetworkListener(CricketMessage.MATCH_READY, HandleMatchReady);
         Match match = session.Match;
         // TeamWonToss indexes the match clubs, so this checks whether the user's club won.
         if (match.clubs[match.Scorer.TeamWonToss].Id == game.UserClub.Id) {
@@ -159,7 +159,7 @@ public class CoinTossChoiceScreenHandler : CricketMenu
             this.choosing = false;
         }
 
-        SoundManager.Instance.MusicPlay(this.BackgroundAudio, play:true);
+        SoundManager.Instance.MusicPlay(this.BackgroundAudio, loop:true);
 
     }
 

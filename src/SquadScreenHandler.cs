@@ -74,9 +74,9 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
 
         Session session = GetSession();
 
-        AddNetworkListener((byte)ServerMessage.CRICKETER_INFO, HandleCricketerInfo);
-        AddNetworkListener((byte)ServerMessage.UPGRADE_SKILL_RESULT, HandleUpgradeSkill);
-        AddNetworkListener((byte)ServerMessage.IN_APP_PURCHASE_RESULT, HandleInAppPurchaseResult);
+        AddNetworkListener((byte)CricketMessage.CRICKETER_IMAGE, HandleCricketerInfo);
+        AddNetworkListener((byte)CricketMessage.UPGRADE_SKILL, HandleUpgradeSkill);
+        AddNetworkListener((byte)CricketMessage.IN_APP_PURCHASE_RESULT, HandleInAppPurchaseResult);
 
         // Loading completes after one CRICKETER_INFO reply per cricketer in the user's club.
         AddLoadTotal(session.Game.UserClub.Cricketers.Count);

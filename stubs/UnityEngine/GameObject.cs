@@ -2,13 +2,16 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        private bool selfActive = true;
+        internal bool selfActive = true;
+        // The scene of a root object; a child is in its root's scene.
+        internal SceneData sceneData = Engine.NewObjectScene;
 
         public Transform transform { get; private set; }
         public string tag { get; set; } = "Untagged";
@@ -68,19 +71,13 @@ namespace UnityEngine
         }
 
         // A blank scene holds every component the code asks for: where there is none, one is added.
-        public T GetComponent<T>()
-        {
-            Component found = components.FirstOrDefault(c => c is T && c);
-            if (found != null) return (T)(object)found;
-            if (typeof(Component).IsAssignableFrom(typeof(T)) && !typeof(T).IsAbstract)
-                return (T)(object)AddComponent(typeof(T));
-            return default;
-        }
+        // The added one is filled as a scene's component would be (Engine.Populate) before its Awake.
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
         public Component GetComponent(Type type)
         {
             Component found = components.FirstOrDefault(c => type.IsInstanceOfType(c) && c);
-            if (found == null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) found = AddComponent(type);
+            if (found == null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) found = Engine.AddBlank(this, type);
             return found;
         }
 
@@ -127,9 +124,8 @@ namespace UnityEngine
             return default;
         }
 
-        public static GameObject Find(string name) => Engine.FindGameObject(name);
+        internal SceneData scene => transform.root.gameObject.sceneData;
 
-        public void SendMessage(string methodName) => Engine.SendMessage(this, methodName, null);
-        public void SendMessage(string methodName, object value) => Engine.SendMessage(this, methodName, value);
+        public static GameObject Find(string name) => Engine.FindGameObject(name);
     }
 }

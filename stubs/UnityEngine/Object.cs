@@ -1,7 +1,7 @@
 // Engine stand-in: a plain replacement for UnityEngine's object model. No part of the game.
 using System;
 using System.Collections;
-using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -11,6 +11,20 @@ namespace UnityEngine
         internal bool destroyed;
 
         public virtual string name { get => objectName; set => objectName = value; }
+
+        // Copies the object; for a GameObject or Component, its whole hierarchy, with references into it re-pointed at the copies.
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
+            return (T)Engine.Instantiate(original);
+        }
+
+        // Takes effect at the end of the frame.
+        public static void Destroy(Object obj) => Engine.Destroy(obj);
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => Engine.DestroyImmediate(obj);
+        public static T FindObjectOfType<T>() where T : Object => Engine.FindObjectsOfType<T>().FirstOrDefault();
+
+        internal Object Copy() => (Object)MemberwiseClone();
 
         public static implicit operator bool(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
 
@@ -30,6 +44,8 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject owner;
+        // The runtime's bookkeeping: constructed in a build not yet ended, Awake sent, OnEnable sent (and no OnDisable since), Start sent, serialized fields filled.
+        internal bool pending, awoken, enabledCalled, started, populated;
 
         public GameObject gameObject => owner;
         public Transform transform => owner?.transform;
@@ -68,9 +84,5 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
-        public void StopAllCoroutines() => Engine.StopAllCoroutines(this);
-        public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time);
-        public void CancelInvoke() => Engine.CancelInvoke(this);
     }
 }

@@ -1,6 +1,7 @@
 // Engine stand-in: a plain replacement for UnityEngine.Transform. No part of the game.
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -52,14 +53,20 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
-            if (newParent == parentTransform) return;
+            if (ReferenceEquals(newParent, parentTransform)) return;
+            GameObject go = gameObject;
             Vector3 world = position;
-            bool before = gameObject != null && gameObject.activeInHierarchy;
+            bool before = go.activeInHierarchy;
+            SceneData scene = go.scene;
+            RectTransform rect = this as RectTransform;
+            Vector2 size = rect != null ? rect.Size : default;
             parentTransform?.children.Remove(this);
             parentTransform = newParent;
             newParent?.children.Add(this);
+            if (newParent == null) go.sceneData = scene;
             if (worldPositionStays) position = world;
-            if (gameObject != null) Engine.OnParentChanged(gameObject, before);
+            Engine.OnActiveChanged(go, before);
+            if (rect != null && rect.Size != size) rect.SizeChanged();
         }
 
         public Transform GetChild(int index) => children[index];
@@ -103,11 +110,18 @@ namespace UnityEngine
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
-        internal virtual void CopyFrom(Transform other)
+        // Copies the local placement (Instantiate).
+        internal virtual void CopyLayout(Transform other)
         {
             localPosition = other.localPosition;
             localRotation = other.localRotation;
             localScale = other.localScale;
+        }
+
+        // Takes the other's place in the hierarchy (a RectTransform replacing a plain Transform).
+        internal void CopyFrom(Transform other)
+        {
+            CopyLayout(other);
             parentTransform = other.parentTransform;
             if (parentTransform != null) parentTransform.children[parentTransform.children.IndexOf(other)] = this;
             children.AddRange(other.children);

@@ -1,0 +1,32 @@
+/// <summary>
+/// The match screen's states; MatchScreenHandler.Update runs the current one each frame.
+/// </summary>
+public enum WheelState
+{
+    LOADING,
+    IDLE,
+    CLEAR_CARDS,
+    OUT_BOWLER,
+    IN_BOWLER,
+    OUT_BATTER,
+    IN_BATTER,
+    BOWL_WAIT_FOR_BUTTON,
+    BOWL_WAIT_FOR_BATTER,
+    BOWL_WAIT_FOR_RESULT,
+    BAT_WAIT_FOR_BUTTON,
+    BAT_WAIT_FOR_DELIVERY,
+    BOWLER_SKILL,
+    BATTER_SKILL,
+    RESULT_ONE,
+    RESULT_ONE_ANIM,
+    RESULT_TWO,
+    RESULT_TWO_ANIM,
+    RESULT_TOP_IN_ANIM,
+    RESULT_BOTTOM_IN_ANIM,
+    RESULT_OUT_ANIM,
+    AUTO_PLAY,
+    WAIT_FOR_NEXT_INNINGS_BUTTON,
+    WAIT_FOR_SUPER_OVER_BUTTON,
+    WAIT_FOR_MATCH_END_BUTTON,
+    WAIT_FOR_GAME_DATA
+}
