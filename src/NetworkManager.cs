@@ -564,6 +564,8 @@ internal class WebSocketMessageTransport : IMessageTransport {
 		} else {
 			address="wss://game.matchserver.example";
 		}
+		// CRICKET_SERVER_ADDRESS, when set, is the address used instead of those above.
+		address=System.Environment.GetEnvironmentVariable("CRICKET_SERVER_ADDRESS") ?? address;
 		
 		Debug.Log("WebSocketMessageTransport: Connect. host=["+address+"]");
 		
