@@ -45,7 +45,7 @@ public class BagLayout : UIBehaviour
             {
                 if (num % rows == 0)
                 {
-                    owidth = width;
+                    owidth = width / rows;
                 }
                 else
                 {

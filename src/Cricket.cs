@@ -545,7 +545,7 @@ class Scorer
             DeliveryNumber = msg.delivery,
             BowlerSlot = msg.bowlerSlot,
             BowlerSkillValue = msg.bowlerSkillValue,
-            BowlerSkillVariant = msg.bowlerSlot,
+            BowlerSkillVariant = msg.bowlerSkillVariant,
             BatterSkillVariant = msg.batterSkillVariant,
             BatterSkillValue = msg.batterSkillValue,
             Result = (Result)msg.result,

@@ -51,6 +51,8 @@ public class DeepLinkManager : MonoBehaviour
     }
 
     private void HandleTelegramPair(string url) {
+        Main.Instance.GetSession().SetPairToken(url.Substring(TELEGRAM_PAIR_URL.Length));
+        Main.Instance.ShowDialog(Main.Instance.GetSession().Game != null ? TelegramPairWithClubsDialog : TelegramPairLoggedOutDialog);
     }
 
     internal void OpenDebug()
@@ -60,5 +62,8 @@ public class DeepLinkManager : MonoBehaviour
 
     internal void HandlePairResult(PairResultMessage msg)
     {
+        ResultDialog dialog = (ResultDialog)Main.Instance.ShowDialog(ResultDialog);
+        dialog.SetText(msg.result);
+        dialog.OnClick.AddListener(() => Main.Instance.HandlePairResult(msg.type, msg));
     }
 }

@@ -19,6 +19,7 @@ public class MainMenuHandler : CricketMenu
 
     public void OnDebug()
     {
+        DeepLinkManager.Instance.OpenDebug();
     }
 
     /// <summary>

@@ -449,8 +449,9 @@ public class MatchScreenHandler : CricketMenu {
     }
 
     /// <summary>
-    /// On the first delivery there are no cards to clear, so the skill cards come straight in;
-    /// after that, result text animates out first and the next deal starts from ResultTextAnimEnd.
+    /// With no result text in (the first delivery, or one that comes while a deal is still going)
+    /// the skill cards come straight in; otherwise the result text animates out first and the next
+    /// deal starts from ResultTextAnimEnd.
     /// </summary>
     void HandleDelivery(byte type, object o)
     {
@@ -460,7 +461,7 @@ public class MatchScreenHandler : CricketMenu {
 
         resultFrame = CardLoader.GetResultCardFrame(result);
 
-        if (cardsPresent)
+        if (cardsPresent && (resultLineIn[RESULT_TOP_LINE] || resultLineIn[RESULT_BOTTOM_LINE]))
         {
 			if (resultLineIn[RESULT_BOTTOM_LINE])
 			{
@@ -528,8 +529,8 @@ public class MatchScreenHandler : CricketMenu {
     }
 
     /// <summary>
-    /// The end is only recorded here; EndOfDelivery shows it after the current result has finished
-    /// animating.
+    /// The end is recorded here; EndOfDelivery shows it after the current result has finished
+    /// animating, or at once while the screen waits on the player (as after a forfeit).
     /// </summary>
     void HandleMatchEnd(byte type, object o)
     {
@@ -537,6 +538,7 @@ public class MatchScreenHandler : CricketMenu {
 
         matchEnded = true;
         matchEndMessage = (MatchEndMessage)o;
+        if (state == WheelState.BOWL_WAIT_FOR_BUTTON || state == WheelState.BAT_WAIT_FOR_BUTTON || state == WheelState.WAIT_FOR_NEXT_INNINGS_BUTTON) EndOfDelivery();
     }
 
     void HandleCommentary(byte type, object o)

@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Newtonsoft.Json;
@@ -50,6 +51,10 @@ namespace GameServerStandIn
 
         internal static void Log(string text) => Console.WriteLine("[server] " + text);
 
+        // A message type's name in CricketMessage, for the log.
+        internal static string TypeName(byte type) =>
+            typeof(CricketMessage).GetFields().FirstOrDefault(f => f.IsLiteral && (byte)f.GetValue(null) == type)?.Name ?? type.ToString();
+
         internal void Receive(Connection connection, byte[] frame)
         {
             BinaryReader reader = new BinaryReader(new MemoryStream(frame), Encoding.UTF8);
@@ -60,7 +65,7 @@ namespace GameServerStandIn
             byte[] data = binaryLength > 0 ? reader.ReadBytes(binaryLength) : null;
             lock (Lock)
             {
-                Log($"RECV type={type} msn={msn} payload={payload} binary={binaryLength}");
+                Log($"RECV {TypeName(type)} msn={msn} payload={payload} binary={binaryLength}");
                 if (!handlers.TryGetValue(type, out MethodInfo handler))
                 {
                     Log($"type {type} not answered");
@@ -92,7 +97,7 @@ namespace GameServerStandIn
             writer.Write(payload);
             writer.Write(message.data == null ? 0 : message.data.Length);
             if (message.data != null) writer.Write(message.data);
-            GameServer.Log($"SEND type={message.type} msn={sendNumber - 1} payload={Encoding.UTF8.GetString(payload)} binary={message.data?.Length ?? 0}");
+            GameServer.Log($"SEND {GameServer.TypeName(message.type)} msn={sendNumber - 1} payload={Encoding.UTF8.GetString(payload)} binary={message.data?.Length ?? 0}");
             Send(stream.ToArray());
         }
 
@@ -100,5 +105,10 @@ namespace GameServerStandIn
         {
             if (e.IsBinary) Server.Receive(this, e.RawData);
         }
+
+        // Frames go out as sent (no Nagle delay), so a reply's frames arrive together, as a game server sends them;
+        // WebSocketSharp keeps the socket in a private field.
+        protected override void OnOpen() =>
+            ((System.Net.Sockets.TcpClient)Context.GetType().GetField("_tcpClient", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Context)).NoDelay = true;
     }
 }

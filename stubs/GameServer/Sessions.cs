@@ -35,19 +35,25 @@ namespace GameServerStandIn
                 email = session.User?.Email,
                 isActivated = session.User != null,
                 assets = session.User?.Assets ?? new Dictionary<string, float>(),
+                matchId = MatchIdOf(session.User),
             });
         }
 
         [Handles(CricketMessage.SESSION_RESUME)]
         void OnSessionResume(Connection c, SessionResumeMessage message, byte[] data)
         {
+            if (IsAppOutOfDate(message.appVersion))
+            {
+                c.Send(new SessionResumeResultMessage { result = false, reason = "app_version" });
+                return;
+            }
             if (string.IsNullOrEmpty(message.sessionId) || !Sessions.TryGetValue(message.sessionId, out ServerSession session))
             {
                 c.Send(new SessionResumeResultMessage { result = false, reason = "sessionId/null" });
                 return;
             }
             c.Session = session;
-            SendSessionInfo(c);
+            if (session.User != null) SendLoggedIn(c); else SendSessionInfo(c);
             c.Send(new SessionResumeResultMessage { result = true, sessionId = session.Id });
         }
 

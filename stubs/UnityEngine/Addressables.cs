@@ -11,23 +11,39 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     public enum AsyncOperationStatus { None, Succeeded, Failed }
 
-    /// <summary>The stand-in's loads finish at once, so a handle is done when returned; Completed calls back at once, as Unity does for a done handle.</summary>
+    /// <summary>A load's handle, shared by its copies. A label's load finishes on a later frame, as Unity's do; a single
+    /// asset's load is done when returned. Completed added to a done handle calls back at once, as Unity does.</summary>
     public struct AsyncOperationHandle<TObject>
     {
-        public AsyncOperationStatus Status { get; }
-        public TObject Result { get; }
-        public string DebugName { get; }
+        private readonly Operation op;
+        public AsyncOperationStatus Status => op.Status;
+        public TObject Result => op.Result;
+        public string DebugName => op.DebugName;
         public bool IsDone => Status != AsyncOperationStatus.None;
 
         internal AsyncOperationHandle(AsyncOperationStatus status, TObject result, string debugName)
         {
-            Status = status; Result = result; DebugName = debugName;
+            op = new Operation { Status = status, Result = result, DebugName = debugName };
+        }
+
+        internal void Finish(AsyncOperationStatus status, TObject result)
+        {
+            op.Status = status; op.Result = result;
+            op.Handlers?.Invoke(this);
         }
 
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
-            add => value?.Invoke(this);
-            remove { }
+            add { if (IsDone) value?.Invoke(this); else op.Handlers += value; }
+            remove => op.Handlers -= value;
+        }
+
+        private class Operation
+        {
+            public AsyncOperationStatus Status;
+            public TObject Result;
+            public string DebugName;
+            public Action<AsyncOperationHandle<TObject>> Handlers;
         }
     }
 }
@@ -62,22 +78,27 @@ namespace UnityEngine.AddressableAssets
         public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
         {
             string label = KeyOf(key);
-            string debugName = "Resource<IList<" + typeof(TObject).Name + ">>(" + label + ")";
-            string path = Path.Combine(Root, label + ".json");
-            if (!File.Exists(path))
+            var handle = new AsyncOperationHandle<IList<TObject>>(AsyncOperationStatus.None, null, "Resource<IList<" + typeof(TObject).Name + ">>(" + label + ")");
+            new AsyncOperation(() =>
             {
-                Debug.LogWarning("Addressables: no data for key " + label);
-                return new AsyncOperationHandle<IList<TObject>>(AsyncOperationStatus.Failed, null, debugName);
-            }
-            var assets = new List<TObject>();
-            foreach (JToken item in JArray.Parse(File.ReadAllText(path)))
-            {
-                TObject asset = item.Type == JTokenType.String ? (TObject)(object)LoadTexture((string)item) : Populate<TObject>((JObject)item);
-                if (asset == null) continue;
-                assets.Add(asset);
-                callback?.Invoke(asset);
-            }
-            return new AsyncOperationHandle<IList<TObject>>(AsyncOperationStatus.Succeeded, assets, debugName);
+                string path = Path.Combine(Root, label + ".json");
+                if (!File.Exists(path))
+                {
+                    Debug.LogWarning("Addressables: no data for key " + label);
+                    handle.Finish(AsyncOperationStatus.Failed, null);
+                    return;
+                }
+                var assets = new List<TObject>();
+                foreach (JToken item in JArray.Parse(File.ReadAllText(path)))
+                {
+                    TObject asset = item.Type == JTokenType.String ? (TObject)(object)LoadTexture((string)item) : Populate<TObject>((JObject)item);
+                    if (asset == null) continue;
+                    assets.Add(asset);
+                    callback?.Invoke(asset);
+                }
+                handle.Finish(AsyncOperationStatus.Succeeded, assets);
+            });
+            return handle;
         }
 
         public static AsyncOperationHandle<TObject> LoadAssetAsync<TObject>(object key)

@@ -33,6 +33,14 @@ namespace UnityEngine
             quitting?.Invoke();
         }
 
+        // A fresh start (Engine.Reset): no link opened the app yet, no listeners, not quitting.
+        internal static void Reset()
+        {
+            absoluteURL = "";
+            deepLinkActivated = null;
+            isQuitting = false;
+        }
+
         // Host hook (stand-in only): the app is opened through a deep link.
         public static void OpenDeepLink(string url)
         {

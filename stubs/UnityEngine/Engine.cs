@@ -117,6 +117,7 @@ namespace UnityEngine
             buildScene = null;
             SceneManager.Reset();
             Time.Reset();
+            Application.Reset();
         }
 
         internal static void Register(GameObject go) => objects.Add(go);

@@ -13,7 +13,8 @@ namespace UnityEngine
 
         /// <summary>Fills the component's serialized fields (declared on the game's classes) that hold nothing, as a blank scene would:
         /// a GameObject or Component gets a blank child named after the field (filled the same way, to a small depth), an array or List of them
-        /// 12 such children, a string "", a UnityEvent or other serializable class a new one, an array of anything else an empty one.</summary>
+        /// 12 such children, an engine asset (clip, material, sprite...) a blank one (an array 12), a string "", a UnityEvent or other
+        /// serializable class a new one, an array of anything else an empty one.</summary>
         public static void Populate(Component c)
         {
             BeginBuild();
@@ -35,18 +36,20 @@ namespace UnityEngine
             if (type == typeof(string)) return "";
             bool objects = depth < PopulateDepth;
             if (IsBlankable(type)) return objects ? BlankObject(owner, name, type, depth) : null;
+            if (IsAsset(type)) return Activator.CreateInstance(type, true);
             if (type.IsArray)
             {
                 Type e = type.GetElementType();
-                Array array = Array.CreateInstance(e, IsBlankable(e) && objects ? BlankElements : 0);
-                for (int i = 0; i < array.Length; i++) array.SetValue(BlankObject(owner, $"{name}[{i}]", e, depth), i);
+                Array array = Array.CreateInstance(e, IsBlankable(e) && objects || IsAsset(e) ? BlankElements : 0);
+                for (int i = 0; i < array.Length; i++) array.SetValue(IsAsset(e) ? Activator.CreateInstance(e, true) : BlankObject(owner, $"{name}[{i}]", e, depth), i);
                 return array;
             }
             if (IsList(type))
             {
                 IList list = (IList)Activator.CreateInstance(type);
                 Type e = type.GetGenericArguments()[0];
-                for (int i = 0; IsBlankable(e) && objects && i < BlankElements; i++) list.Add(BlankObject(owner, $"{name}[{i}]", e, depth));
+                for (int i = 0; (IsBlankable(e) && objects || IsAsset(e)) && i < BlankElements; i++)
+                    list.Add(IsAsset(e) ? Activator.CreateInstance(e, true) : BlankObject(owner, $"{name}[{i}]", e, depth));
                 return list;
             }
             if (typeof(Object).IsAssignableFrom(type) || type.IsAbstract || type.GetConstructor(Type.EmptyTypes) == null) return null;
@@ -54,6 +57,10 @@ namespace UnityEngine
         }
 
         private static bool IsBlankable(Type t) => t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract;
+        // A blank asset (an audio clip, material, shader, sprite, render texture): an engine asset class with a constructor for it.
+        private static bool IsAsset(Type t) => typeof(Object).IsAssignableFrom(t) && t.Assembly == typeof(Object).Assembly && !t.IsAbstract
+            && !typeof(ScriptableObject).IsAssignableFrom(t) && t != typeof(GameObject) && !typeof(Component).IsAssignableFrom(t)
+            && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null;
         private static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 
         private static object BlankObject(Component owner, string name, Type type, int depth)
