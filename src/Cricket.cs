@@ -71,6 +71,7 @@ class Scorer
         // start the first innings and over.
         this.Over = -1;
         this.Innings = -1;
+        this.Batter = this.NonStriker = this.Bowler = null;
         // TotalScore is per team, so only indexes 0 and 1 get created. Per-innings arrays are
         // created lazily by SetInnings.
         this.TotalScore = new InningsScore[MAX_INNINGS];

@@ -64,6 +64,6 @@ public class DeepLinkManager : MonoBehaviour
     {
         ResultDialog dialog = (ResultDialog)Main.Instance.ShowDialog(ResultDialog);
         dialog.SetText(msg.result);
-        dialog.OnClick.AddListener(() => Main.Instance.HandlePairResult(msg.type, msg));
+        if (Main.Instance.GetSession().Game != null) dialog.OnClick.AddListener(() => Main.Instance.HandlePairResult(msg.type, msg));
     }
 }

@@ -78,7 +78,7 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
         AddNetworkListener((byte)CricketMessage.UPGRADE_SKILL, HandleUpgradeSkill);
         AddNetworkListener((byte)CricketMessage.IN_APP_PURCHASE_RESULT, HandleInAppPurchaseResult);
 
-        // Loading completes after one CRICKETER_INFO reply per cricketer in the user's club.
+        // Loading completes after one CRICKETER_IMAGE reply per cricketer in the user's club.
         AddLoadTotal(session.Game.UserClub.Cricketers.Count);
 
                 CardLoader.Load();

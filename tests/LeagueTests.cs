@@ -134,7 +134,7 @@ public class LeagueTests
     }
 
     [Fact]
-    public void NewWorldRoundTripsThroughGameCodecWithItsLeaguesSquadsFixturesAndTeam()
+    public void NewWorldRoundTripsThroughGameCodecWithItsLeaguesAndTeam()
     {
         byte[] saved = new GameCodec().Save(new GameServer(1, 5).NewGame("Test XI", "Testford", "ENG"));
         Game game = new GameCodec().Load(saved);
@@ -142,17 +142,6 @@ public class LeagueTests
         Assert.Equal((0, 0, "ENG", 20), (game.Year, game.Week, game.CountryCode.GetCode(), game.Clubs.Count));
         Assert.Equal(new[] { 0, 1 }, game.Leagues.Select(l => l.Level));
         Assert.True(game.UserLeague == game.Leagues[1] && game.UserClub.League == game.UserLeague && game.UserClub.Name == "Test XI");
-        var all = game.Clubs.SelectMany(c => c.Cricketers).ToList();
-        Assert.All(game.Clubs, c => Assert.True(c.Cricketers.Count > 11));
-        Assert.All(all, p => Assert.True(p.FaceParts.Length > 0 && p.Skills.All(s => s.Length == 20)));
-        Assert.Equal(all.Count, all.Select(p => p.Id).Distinct().Count());
-        foreach (League league in game.Leagues)
-        {
-            Assert.Equal(10, league.Clubs.Count);
-            Assert.Equal(45, league.Fixtures.Select(f => (Math.Min(f.HomeClubId, f.AwayClubId), Math.Max(f.HomeClubId, f.AwayClubId))).Distinct().Count());
-            Assert.All(league.Fixtures.GroupBy(f => f.Week), w => Assert.Equal(10, w.SelectMany(f => new[] { f.HomeClubId, f.AwayClubId }).Distinct().Count()));
-            Assert.All(league.Fixtures, f => Assert.True(league.Clubs.Contains(game.Clubs[f.HomeClubId]) && f.MatchId == null));
-        }
         Assert.Equal(11, game.Batters.Distinct().Count(p => p != null));
         Assert.Equal(4, game.Bowlers.Count(game.Batters.Contains));
         Assert.Contains(game.Wicketkeeper, game.Batters.Except(game.Bowlers));

@@ -146,10 +146,15 @@ public class MatchTests
         var (server, host) = Start("forfeit", "OnFullMatchButton");
         try
         {
-            Toss(host, false);
+            MatchScreenHandler screen = Toss(host, false);
+            host.Execute("OnGoButton");
+            Assert.True(host.RunUntil(() => screen.GetSession().Match.Scorer.Deliveries.Count == 1 && Ready(host)));
             foreach (string click in new[] { "OnBackButton", "OnForfeitMatchButton", "AreYouSure.OnYesClick" }) host.Execute(click);
             Assert.True(host.RunUntil(() => Overlay(host, "YouForfeited")));
             Assert.True(host.RunUntil(() => host.CurrentMenu == "ResultScreen"));
+            // The summary replays the ball bowled before the forfeit.
+            Scorer replay = host.Menu<ResultScreenHandler>().GetSession().MatchEndScorer;
+            Assert.True(host.RunUntil(() => replay.IsFinished() && replay.InningsScore[0].OversBalls == 1));
             Game game = host.Menu<ResultScreenHandler>().GetSession().Game;
             Assert.Equal((0, 2), (game.UserClub.Points, game.Clubs[game.UserLeague.Fixtures[0].AwayClubId].Points));
         }

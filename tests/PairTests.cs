@@ -44,6 +44,9 @@ public class PairTests
             SeasonTests.SignUp(host, "out@x.org");
             Assert.True(Shows(host, "dialog ResultDialog(Clone)\n  Text \"invalid\""));
             Assert.Null(Token);
+            host.Execute("ResultDialog.OnButton"); // without a club OK only closes
+            host.Execute("wait 0.5");
+            Assert.Equal("CreateClubMenu", host.CurrentMenu);
 
             SeasonTests.CreateClub(host);
             host.Execute(Link + "T1");

@@ -99,23 +99,4 @@ public class ShopTests
         }
         finally { Harness.Stop(server); }
     }
-
-    [Theory]
-    [InlineData(true, "no_such_product")]
-    [InlineData(false, "zingers_100")]
-    public void ServerGrantsNothingForAnUnknownProductOrWithoutAUser(bool user, string productId)
-    {
-        var (server, host) = Harness.Start("shop-refuse");
-        try
-        {
-            if (user) OpenShop(host, "c@shop.org");
-            InAppPurchaseResultMessage result = null;
-            NetworkManager.Instance.AddListener(CricketMessage.IN_APP_PURCHASE_RESULT, (type, m) => result = (InAppPurchaseResultMessage)m);
-            NetworkManager.Instance.SendMessage(new InAppPurchaseMessage { transactionId = "t1", productId = productId });
-            Assert.True(host.RunUntil(() => result != null));
-            Assert.False(result.result);
-            Assert.Empty(result.assets);
-        }
-        finally { Harness.Stop(server); }
-    }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine
         public void ResetTrigger(string name) => Set(name, false);
 
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
 
         public void Play(int stateNameHash, int layer, float normalizedTime)
         {

@@ -78,7 +78,6 @@ namespace AppleAuth
     {
         private readonly List<Action> pending = new List<Action>();
 
-        public static bool IsCurrentPlatformSupported => false;
 
         public AppleAuthManager(IPayloadDeserializer payloadDeserializer) { }
 

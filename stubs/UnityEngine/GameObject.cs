@@ -38,7 +38,6 @@ namespace UnityEngine
 
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isActive => activeSelf;
 
         public void SetActive(bool value)
         {

@@ -42,7 +42,6 @@ namespace UnityEngine.SceneManagement
         public static void RegisterScene(string name, Action<GameObject> build) => builders[name] = build;
 
         /// <summary>Stand-in only: the loaded scene of that name (an invalid one when there is none).</summary>
-        public static Scene GetSceneByName(string name) => new Scene(loaded.LastOrDefault(s => s.name == name));
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {

@@ -27,11 +27,5 @@ namespace UnityEngine
                 if (wasLandscape != value >= ScreenOrientation.LandscapeLeft) (width, height) = (height, width);
             }
         }
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
     }
 }
