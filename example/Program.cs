@@ -11,6 +11,9 @@ namespace CricketHost
     {
         public static void Main(string[] args)
         {
+            // The game connects to CRICKET_SERVER_ADDRESS; unset, to the server stand-in's default place on this machine.
+            if (Environment.GetEnvironmentVariable("CRICKET_SERVER_ADDRESS") == null)
+                Environment.SetEnvironmentVariable("CRICKET_SERVER_ADDRESS", "ws://127.0.0.1:9001/");
             Host host = new Host(args.Length > 0 ? args[0] : Path.Combine("run", "prefs.json"));
             BlockingCollection<string> lines = new BlockingCollection<string>();
             new Thread(() =>
