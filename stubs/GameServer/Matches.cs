@@ -35,11 +35,15 @@ namespace GameServerStandIn
         void OnNextFixture(Connection c, NextFixtureMessage message, byte[] data)
         {
             Game game = c.Session?.User?.Game;
-            Fixture fixture = game?.UserLeague.Fixtures.FirstOrDefault(f => f.MatchId == null && (f.HomeClubId == game.UserClub.Id || f.AwayClubId == game.UserClub.Id));
+            Fixture fixture = game == null ? null : NextFixture(game);
             if (fixture == null) return;
             MatchPlay m = matches[c.Session.User] = new MatchPlay(game, fixture, Random) { Auto = message.autoMatch, Connection = c };
             SendMatchCreate(m);
         }
+
+        // The user's club's first fixture not yet played, or null when the season is over for it.
+        static Fixture NextFixture(Game game) =>
+            game.UserLeague.Fixtures.FirstOrDefault(f => f.MatchId == null && (f.HomeClubId == game.UserClub.Id || f.AwayClubId == game.UserClub.Id));
 
         void SendMatchCreate(MatchPlay m) => m.Connection.Send(new MatchCreateSuccessMessage
         {
@@ -240,11 +244,7 @@ namespace GameServerStandIn
                     teamWonToss = m.TeamWonToss, choseToBat = m.ChoseToBat, createdTimestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(),
                 });
             if (winner == m.UserTeam)
-            {
-                Dictionary<string, float> reward = new Dictionary<string, float> { ["ZINGER"] = 10, ["BATTER1"] = 1, ["BOWLER1"] = 1 };
-                c.Send(new RewardMessage { rewardCode = "match_win", matchId = m.Id, beforeAssets = new Dictionary<string, float>(user.Assets), rewardAssets = reward });
-                foreach (var r in reward) user.Assets[r.Key] = user.Assets.GetValueOrDefault(r.Key) + r.Value;
-            }
+                Reward(c, "match_win", new Dictionary<string, float> { ["ZINGER"] = 10, ["BATTER1"] = 1, ["BOWLER1"] = 1 }, m.Id);
             PlayWeek(user.Game, m, winner);
             SendSessionInfo(c);
             SendGameData(c);

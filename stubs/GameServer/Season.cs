@@ -13,7 +13,7 @@ namespace GameServerStandIn
         {
             ServerUser user = c.Session?.User;
             Game game = user?.Game;
-            if (game == null || game.UserLeague.Fixtures.Any(f => f.MatchId == null && (f.HomeClubId == game.UserClub.Id || f.AwayClubId == game.UserClub.Id)))
+            if (game == null || NextFixture(game) != null)
             {
                 Log("NEXT_SEASON before the user's club has played all its fixtures: no new season");
                 return;
@@ -42,14 +42,17 @@ namespace GameServerStandIn
                 }
                 league.Fixtures = RoundRobin(league.Clubs).ToList();
             }
-            if (promoted.Contains(game.UserClub))
-            {
-                Dictionary<string, float> before = new Dictionary<string, float>(user.Assets);
-                user.Assets["ZINGER"] = user.Assets.GetValueOrDefault("ZINGER") + PromotionZingers;
-                c.Send(new RewardMessage { rewardCode = "league_promoted", beforeAssets = before, rewardAssets = new Dictionary<string, float> { ["ZINGER"] = PromotionZingers } });
-            }
+            if (promoted.Contains(game.UserClub)) Reward(c, "league_promoted", new Dictionary<string, float> { ["ZINGER"] = PromotionZingers });
             SendGameData(c);
             c.Send(new NextSeasonResultMessage { promotedClubIds = promoted.Select(x => x.Id).ToArray(), relegatedClubIds = relegated.Select(x => x.Id).ToArray() });
+        }
+
+        // REWARD with the assets before it, then the reward added to the user's assets.
+        void Reward(Connection c, string code, Dictionary<string, float> reward, string matchId = null)
+        {
+            Dictionary<string, float> assets = c.Session.User.Assets;
+            c.Send(new RewardMessage { rewardCode = code, matchId = matchId, beforeAssets = new Dictionary<string, float>(assets), rewardAssets = reward });
+            foreach (var r in reward) assets[r.Key] = assets.GetValueOrDefault(r.Key) + r.Value;
         }
 
         static void MoveClub(Game game, Club club, int by)

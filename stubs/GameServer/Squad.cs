@@ -11,17 +11,22 @@ namespace GameServerStandIn
         // Portraits the players sent, by user and cricketer id.
         internal readonly Dictionary<(ServerUser, int), byte[]> Portraits = new Dictionary<(ServerUser, int), byte[]>();
 
+        // Default images by colour, drawn once each.
+        readonly Dictionary<int, byte[]> defaultImages = new Dictionary<int, byte[]>();
+
         // The portrait the user sent for the cricketer, else a 256x256 PNG of one colour taken from its face.
         internal byte[] CricketerImage(ServerUser user, Cricketer cricketer)
         {
             if (Portraits.TryGetValue((user, cricketer.Id), out byte[] png)) return png;
             int h = cricketer.FaceType;
             foreach (int part in cricketer.FaceParts) h = h * 31 + part;
+            h &= 0xFFFFFF;
+            if (defaultImages.TryGetValue(h, out png)) return png;
             Color32[] pixels = new Color32[256 * 256];
             Array.Fill(pixels, new Color32((byte)h, (byte)(h >> 8), (byte)(h >> 16), 255));
             Texture2D texture = new Texture2D(256, 256);
             texture.SetPixels32(pixels);
-            return texture.EncodeToPNG();
+            return defaultImages[h] = texture.EncodeToPNG();
         }
 
         internal void SendCricketerImage(Connection c, Cricketer cricketer) =>
