@@ -72,10 +72,11 @@ public class CreateClubMenuHandler : CricketMenu
             CreateClubButton.interactable = false;
             return;
         }
-        // This branch shows a message but leaves the button state unchanged.
+        // This branch also shows a message.
         if (string.IsNullOrEmpty(name))
         {
             Message.SetText("Please complete both fields");
+            CreateClubButton.interactable = false;
             return;
         }
         if (string.IsNullOrEmpty(city))

@@ -35,7 +35,7 @@ public class CricketerCard : MonoBehaviour
     private bool inTeam;
 
     /// <summary>
-    /// skill is one of the Cricketer.SKILL_* values and indexes SkillLevelPoints and SkillLevel; an
+    /// skill is one of the Skill.* values and indexes SkillLevelPoints and SkillLevel; an
     /// unknown value leaves the icon as it was.
     /// </summary>
     public void SetSkillView(int skill)

@@ -25,7 +25,6 @@ public class IAPManager : MonoBehaviour, IDetailedStoreListener
     public async void Awake()
     {
         Instance = this;
-        NetworkManager.Instance.AddListener(CricketMessage.IN_APP_PURCHASE_RESULT, OnInAppPurchaseResultMessage);
 
         var deserializer = new PayloadDeserializer();
         this.appleAuthManager = new AppleAuthManager(deserializer);
@@ -110,7 +109,7 @@ public class IAPManager : MonoBehaviour, IDetailedStoreListener
         return null;
     }
 
-    private void OnInAppPurchaseResultMessage( byte type, System.Object o) {
+    public void OnInAppPurchaseResultMessage( byte type, System.Object o) {
         InAppPurchaseResultMessage msg = (InAppPurchaseResultMessage) o;
         Debug.Log("IAPManager - OnInAppPurchaseResultMessage productId=[" + msg.productId + "] transactionId=[" + msg.transactionId + "]" );
         Product product = controller.products.WithID(msg.productId);

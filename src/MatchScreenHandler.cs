@@ -538,7 +538,7 @@ public class MatchScreenHandler : CricketMenu {
 
         matchEnded = true;
         matchEndMessage = (MatchEndMessage)o;
-        if (state == WheelState.BOWL_WAIT_FOR_BUTTON || state == WheelState.BAT_WAIT_FOR_BUTTON || state == WheelState.WAIT_FOR_NEXT_INNINGS_BUTTON) EndOfDelivery();
+        if (state == WheelState.BOWL_WAIT_FOR_BUTTON || state == WheelState.BOWL_WAIT_FOR_BATTER || state == WheelState.BAT_WAIT_FOR_BUTTON || state == WheelState.WAIT_FOR_NEXT_INNINGS_BUTTON) EndOfDelivery();
     }
 
     void HandleCommentary(byte type, object o)

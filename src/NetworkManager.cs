@@ -211,13 +211,13 @@ public class NetworkManager : MonoBehaviour  {
 	
 		float time;
 		
-		// loginError is never cleared here, so this failure callback repeats every frame until
-		// Connect or Initialize clears it.
+		// A pending login error is handed to the LOGIN_RESULT listener once, then cleared.
 		if (loginError!=null) {
 			LoginResultMessage m=new LoginResultMessage();
 			m.result=false;
 			m.reason=loginError;
 			HandleCallback(m);		// Send LOGIN_RESULT callback
+			loginError=null;
 		}
 			
 		if (disabled || main.IsFatalException()) return;
@@ -450,6 +450,7 @@ public class NetworkManager : MonoBehaviour  {
 			case (byte)CricketMessage.IN_APP_PURCHASE_RESULT:
 				InAppPurchaseResultMessage inAppPurchaseResultMessage=JsonConvert.DeserializeObject<InAppPurchaseResultMessage>(str);
 				session.HandleInAppPurchaseResult(inAppPurchaseResultMessage);
+				IAPManager.Instance.OnInAppPurchaseResultMessage(inAppPurchaseResultMessage.type, inAppPurchaseResultMessage);
 				HandleCallback(inAppPurchaseResultMessage);
 				break;
 			case (byte)CricketMessage.REWARD:

@@ -28,7 +28,7 @@ public class AccountsTests
     static void SignUp(Host host, string email)
     {
         Go(host, "OnEmailSignupButton", "CreateAccountMenu");
-        Do(host, "set EmailField " + email, "set PasswordField " + Password, "set PasswordConfirmField " + Password, "OnChange");
+        Do(host, "set EmailField " + email, "set PasswordField " + Password, "set PasswordConfirmField " + Password);
     }
 
     // A new account with a club, on the league table.
@@ -37,7 +37,7 @@ public class AccountsTests
         SignUp(host, "a@b.com");
         Go(host, "OnCreateAccountButton", "CountrySelectionMenu");
         Go(host, "OnFlagClick ENG", "CreateClubMenu");
-        Do(host, "set ClubNameField Rovers", "set CityNameField Leeds", "OnChange");
+        Do(host, "set ClubNameField Rovers", "set CityNameField Leeds");
         Go(host, "OnCreateClubButton", "LeagueTableScreen");
     }
 
@@ -84,6 +84,9 @@ public class AccountsTests
         SignUp(host, "a@b.com");
         Go(host, "OnCreateAccountButton", "CountrySelectionMenu");
         Go(host, "CountrySelectionMenuHandler.OnBackButton", "MainMenu");
+        // A failed Apple sign-in first: its failure is told once, not to the e-mail login after it.
+        host.Execute("OnAppleLoginButton");
+        Assert.True(host.RunUntil(() => !host.Menu<MainMenuHandler>().Mask.activeSelf));
         Go(host, "OnEmailLoginButton", "LoginMenu");
         LoginMenuHandler menu = host.Menu<LoginMenuHandler>();
         Do(host, "set EmailField a@b.com", "OnLoginButtonClick");
@@ -92,6 +95,7 @@ public class AccountsTests
         Assert.True(host.RunUntil(() => menu.Message.Text.text == "Couldn't log in - please try again!"));
         Assert.Equal("", menu.PasswordField.text);
         host.Execute("set PasswordField " + Password);
+        host.Frame();
         Go(host, "OnLoginButtonClick", "CountrySelectionMenu");
         host.Execute("quit");
         host = Restart("CountrySelectionMenu");
@@ -134,7 +138,7 @@ public class AccountsTests
     {
         CreateClub(host);
         Go(host, "OnSettingsButton", "SettingsMenu");
-        Do(host, "set FxVolume 0.2", "OnFXVolumeChange", "set MusicVolume 0.8", "OnMusicVolumeChange", "OnFPSButton", "quit");
+        Do(host, "set FxVolume 0.2", "set MusicVolume 0.8", "OnFPSButton", "quit");
         host = Restart("LeagueTableScreen");
         Go(host, "OnSettingsButton", "SettingsMenu");
         SettingsMenuHandler menu = host.Menu<SettingsMenuHandler>();
@@ -164,7 +168,7 @@ public class AccountsTests
             ("a@b.c", "Passw0rd!", "Passw0rd?", "Passwords do not match."),
             ("a@b.c", "Passw0rd!", "Passw0rd!", "") })
         {
-            Do(host, "set EmailField " + email, "set PasswordField " + password, "set PasswordConfirmField " + confirm, "OnChange");
+            Do(host, "set EmailField " + email, "set PasswordField " + password, "set PasswordConfirmField " + confirm);
             Assert.Equal(message, menu.Message.Text.text);
             Assert.Equal(confirm != "" && message == "", menu.CreateAccountButton.interactable);
         }

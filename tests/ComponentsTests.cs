@@ -240,7 +240,7 @@ public class ComponentsTests
   {
     var row = Add<JLayout>("Row", j => j.Spacing = 10);
     var items = Kids(row, 3);
-    for (int i = 0; i < 3; i++) items[i].gameObject.AddComponent<LayoutElement>().flexibleWidth = i == 1 ? 2 : 1;
+    for (int i = 0; i < 2; i++) items[i].gameObject.AddComponent<LayoutElement>().flexibleWidth = i + 1; // the third has none: 1
     RT(row).sizeDelta = new(420, 50);
     Assert.Equal(new V2[] { new(0, 0), new(110, 0), new(320, 0), new(100, 50), new(200, 50), new(100, 50) },
       items.Select(r => r.anchoredPosition).Concat(items.Select(r => r.sizeDelta)));

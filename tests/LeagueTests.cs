@@ -25,7 +25,6 @@ public class LeagueTests
     {
         host.Execute("set ClubNameField " + name);
         host.Execute("set CityNameField " + city);
-        host.Execute("OnChange");
         CreateClubMenuHandler menu = host.Menu<CreateClubMenuHandler>();
         if (menu.CreateClubButton.interactable)
         {
@@ -64,8 +63,9 @@ public class LeagueTests
             Assert.Equal("City name can be letters, numbers and punctuation.", CreateClub(host, "Test XI", "Town_1"));
             Assert.Equal("Please complete both fields", CreateClub(host, "", "Town"));
             host.Execute("set ClubNameField St. Ann's (1902)");
-            host.Execute("OnChange");
             Assert.True(host.Menu<CreateClubMenuHandler>().CreateClubButton.interactable);
+            host.Execute("set ClubNameField");
+            Assert.False(host.Menu<CreateClubMenuHandler>().CreateClubButton.interactable);
         }
         finally { Harness.Stop(server); }
     }

@@ -161,6 +161,29 @@ public class MatchTests
         finally { Harness.Stop(server); }
     }
 
+    [Fact]
+    public void ForfeitWhileTheBowlerWaitsForTheBatterEndsTheMatch()
+    {
+        var (server, host) = Start("forfeit-bowling", "OnFullMatchButton");
+        try
+        {
+            MatchScreenHandler screen = Toss(host, false);
+            Match match = screen.GetSession().Match;
+            // Plays on to a ball the player is offered to bowl before the computer's batter is ready.
+            Assert.True(host.RunUntil(() =>
+            {
+                if (Offered(host) == "Bowl !" && !match.batterReady) return true;
+                if (Offered(host) != "") host.Execute("OnGoButton");
+                return false;
+            }, 60));
+            foreach (string click in new[] { "OnGoButton", "OnBackButton", "OnForfeitMatchButton", "AreYouSure.OnYesClick" }) host.Execute(click);
+            Assert.Equal("Waiting..", screen.ButtonText.text);
+            Assert.True(host.RunUntil(() => Overlay(host, "YouForfeited")));
+            Assert.True(host.RunUntil(() => host.CurrentMenu == "ResultScreen"));
+        }
+        finally { Harness.Stop(server); }
+    }
+
     // As NetworkManager hands messages on: the overs from the first MATCH_STATE, run outs (the striker's run kept, fielders
     // named), a no-ball of two changing ends once, the innings over after its last over.
     [Fact]

@@ -81,6 +81,7 @@ public class SeasonTests
             Assert.True(host.RunUntil(() => zingers.GetAssetCount() == 50));
             Assert.True(host.RunUntil(() => host.CurrentMenu == "LeagueTableScreen"));
             Assert.Contains("Title \"England & Wales - Division 1 - 1 Week 1\"", host.Show());
+            Assert.Equal(50f, Main.Instance.GetSession().GetAssetBalance("ZINGER"));
             Assert.DoesNotContain("Pts \"2", host.Show());
             Assert.All(server.Users["season@x.org"].Game.Leagues, l => Assert.Equal(45, l.Fixtures.Count(f => f.MatchId == null)));
         }

@@ -70,6 +70,7 @@ public class ShopTests
             Assert.Equal("Your items: ", shop.InventoryMessage.text);
             Assert.Equal(new[] { "BATTER1 3", "BOWLER1 3" }, shop.Inventory.GetComponentsInChildren<InventoryItem>().Select(i => i.GetAssetType() + " " + i.Count.text));
             Assert.Equal(100f, Main.Instance.GetSession().GetAssetBalance("ZINGER"));
+            Assert.Empty(store.PendingPurchases);
         }
         finally
         {

@@ -158,7 +158,8 @@ public class SquadTests
             Go(host, "OnBackButton", "LeagueTableScreen");
             Assert.Equal(1, sent);
             Wait(host, () => On(server, u => u.Game.Wicketkeeper.Id == b[7]));
-            host = Restart();
+            // The server's GAME_DATA reply: the next visit shows the new order.
+            Wait(host, () => Session.Game.Wicketkeeper.Id == b[7]);
             Assert.Equal(new[] { b[0], b[1], cards[outside].Id, b[4], b[5], b[6], b[7], b[3], b[8], b[9], b[10] }, Session.Game.Batters.Select(c => c.Id));
             Assert.Equal(new[] { b[6], b[8], b[9], b[10], b[7] }, Session.Game.Bowlers.Append(Session.Game.Wicketkeeper).Select(c => c.Id));
             CricketerCard last = Orders(host).Last();

@@ -43,6 +43,7 @@ namespace GameServerStandIn
                 league.Fixtures = RoundRobin(league.Clubs).ToList();
             }
             if (promoted.Contains(game.UserClub)) Reward(c, "league_promoted", new Dictionary<string, float> { ["ZINGER"] = PromotionZingers });
+            SendSessionInfo(c);
             SendGameData(c);
             c.Send(new NextSeasonResultMessage { promotedClubIds = promoted.Select(x => x.Id).ToArray(), relegatedClubIds = relegated.Select(x => x.Id).ToArray() });
         }

@@ -76,6 +76,7 @@ namespace GameServerStandIn
             game.Batters = message.batterCricketerIds.Select(game.UserClub.GetCricketer).ToList();
             game.Bowlers = message.bowlerCricketerIds.Select(game.UserClub.GetCricketer).Where(b => b != null).ToList();
             game.Wicketkeeper = game.UserClub.GetCricketer(message.wicketkeeperCricketerId);
+            SendGameData(c);
         }
     }
 }

@@ -69,14 +69,15 @@ namespace UnityEngine
             return component;
         }
 
-        // A blank scene holds every component the code asks for: where there is none, one is added.
+        // A blank scene holds every component the code asks for: where there is none, one is added, but for a LayoutElement
+        // (a child without one counts as weight 1 in a layout).
         // The added one is filled as a scene's component would be (Engine.Populate) before its Awake.
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
         public Component GetComponent(Type type)
         {
             Component found = components.FirstOrDefault(c => type.IsInstanceOfType(c) && c);
-            if (found == null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) found = Engine.AddBlank(this, type);
+            if (found == null && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(UI.LayoutElement)) found = Engine.AddBlank(this, type);
             return found;
         }
 
