@@ -2,6 +2,7 @@ using System;
 using CricketHost;
 using UnityEngine;
 using Xunit;
+using static SeasonTests;
 
 public class AccountsTests
 {
@@ -17,12 +18,6 @@ public class AccountsTests
     static void Do(Host host, params string[] lines)
     {
         foreach (string line in lines) host.Execute(line);
-    }
-
-    static void Go(Host host, string command, string menu)
-    {
-        host.Execute(command);
-        Assert.True(host.RunUntil(() => host.CurrentMenu == menu), command + ": " + host.CurrentMenu);
     }
 
     static void SignUp(Host host, string email)

@@ -7,20 +7,6 @@ using Xunit;
 // Issue 5: choose a country, create a club, the league table; and the world the server stand-in makes for it.
 public class LeagueTests
 {
-    // A new player signed up through the menus, on CreateClubMenu for the country.
-    static Host OpenCreateClub(Host host, string email, string country = "ENG")
-    {
-        host.Execute("OnEmailSignupButton");
-        Assert.True(host.RunUntil(() => host.CurrentMenu == "CreateAccountMenu"));
-        foreach (string field in new[] { "EmailField " + email, "PasswordField Secret1!x", "PasswordConfirmField Secret1!x" }) host.Execute("set " + field);
-        host.Execute("OnChange");
-        host.Execute("OnCreateAccountButton");
-        Assert.True(host.RunUntil(() => host.CurrentMenu == "CountrySelectionMenu"));
-        host.Execute("OnFlagClick " + country);
-        Assert.True(host.RunUntil(() => host.CurrentMenu == "CreateClubMenu"));
-        return host;
-    }
-
     static string CreateClub(Host host, string name, string city = "Testford")
     {
         host.Execute("set ClubNameField " + name);
@@ -46,7 +32,7 @@ public class LeagueTests
     public void ChoosingACountryShowsItsNameOnCreateClub()
     {
         var (server, host) = Harness.Start("league-country");
-        try { Assert.Contains("CountryName \"Australia\"", OpenCreateClub(host, "country@x.org", "AUS").Show()); }
+        try { Assert.Contains("CountryName \"Australia\"", SeasonTests.SignUp(host, "country@x.org", "AUS").Show()); }
         finally { Harness.Stop(server); }
     }
 
@@ -56,7 +42,7 @@ public class LeagueTests
         var (server, host) = Harness.Start("league-names");
         try
         {
-            OpenCreateClub(host, "names@x.org");
+            SeasonTests.SignUp(host, "names@x.org");
             Assert.Equal("name must be at least three letters", CreateClub(host, "ab"));
             Assert.Equal("name can be letters, numbers and punctuation.", CreateClub(host, "Test XI#"));
             Assert.Equal("City name must be at least three letters", CreateClub(host, "Test XI", "Xy"));
@@ -76,10 +62,10 @@ public class LeagueTests
         var (server, host) = Harness.Start("league-create");
         try
         {
-            Assert.Equal("", CreateClub(OpenCreateClub(host, "first@x.org"), "Test XI"));
+            Assert.Equal("", CreateClub(SeasonTests.SignUp(host, "first@x.org"), "Test XI"));
             host.Execute("OnBackButton");
             Assert.True(host.RunUntil(() => host.CurrentMenu == "MainMenu"));
-            Assert.Equal("Sorry that club name already exists. Try another.", CreateClub(OpenCreateClub(host, "second@x.org"), "test xi"));
+            Assert.Equal("Sorry that club name already exists. Try another.", CreateClub(SeasonTests.SignUp(host, "second@x.org"), "test xi"));
             Assert.True(host.Menu<CreateClubMenuHandler>().CreateClubButton.interactable);
             Assert.Equal("", CreateClub(host, "Second XI"));
             Game game = Main.Instance.GetSession().Game;
@@ -94,7 +80,7 @@ public class LeagueTests
         var (server, host) = Harness.Start("league-table");
         try
         {
-            CreateClub(OpenCreateClub(host, "table@x.org"), "Test XI");
+            CreateClub(SeasonTests.SignUp(host, "table@x.org"), "Test XI");
             Assert.Contains("Title \"England & Wales - Division 2 - 0 Week 1\"", host.Show());
             var (clubs, highlighted) = Table(host);
             Assert.Equal((10, "Test XI"), (clubs.Length, highlighted));
@@ -116,7 +102,7 @@ public class LeagueTests
         var (server, host) = Harness.Start("league-sort");
         try
         {
-            CreateClub(OpenCreateClub(host, "sort@x.org"), "Test XI");
+            CreateClub(SeasonTests.SignUp(host, "sort@x.org"), "Test XI");
             Game game = Main.Instance.GetSession().Game;
             Club Set(int id, short points) { game.Clubs[id].Points = points; return game.Clubs[id]; }
             Set(13, 4);

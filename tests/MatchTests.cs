@@ -42,6 +42,14 @@ public class MatchTests
 
     static bool Overlay(Host host, string name) => Screen(host)?.Overlays.transform.Find(name).gameObject.activeSelf == true;
 
+    // Forfeits through the menu and its dialog: the ending overlay plays, then the results open.
+    static void Forfeit(Host host)
+    {
+        foreach (string click in new[] { "OnBackButton", "OnForfeitMatchButton", "AreYouSure.OnYesClick" }) host.Execute(click);
+        Assert.True(host.RunUntil(() => Overlay(host, "YouForfeited")));
+        Assert.True(host.RunUntil(() => host.CurrentMenu == "ResultScreen"));
+    }
+
     [Fact]
     public void AutoMatchFromTheNextFixturePlaysOutToTheResultsAndTheTable()
     {
@@ -149,9 +157,7 @@ public class MatchTests
             MatchScreenHandler screen = Toss(host, false);
             host.Execute("OnGoButton");
             Assert.True(host.RunUntil(() => screen.GetSession().Match.Scorer.Deliveries.Count == 1 && Ready(host)));
-            foreach (string click in new[] { "OnBackButton", "OnForfeitMatchButton", "AreYouSure.OnYesClick" }) host.Execute(click);
-            Assert.True(host.RunUntil(() => Overlay(host, "YouForfeited")));
-            Assert.True(host.RunUntil(() => host.CurrentMenu == "ResultScreen"));
+            Forfeit(host);
             // The summary replays the ball bowled before the forfeit.
             Scorer replay = host.Menu<ResultScreenHandler>().GetSession().MatchEndScorer;
             Assert.True(host.RunUntil(() => replay.IsFinished() && replay.InningsScore[0].OversBalls == 1));
@@ -176,10 +182,9 @@ public class MatchTests
                 if (Offered(host) != "") host.Execute("OnGoButton");
                 return false;
             }, 60));
-            foreach (string click in new[] { "OnGoButton", "OnBackButton", "OnForfeitMatchButton", "AreYouSure.OnYesClick" }) host.Execute(click);
+            host.Execute("OnGoButton");
             Assert.Equal("Waiting..", screen.ButtonText.text);
-            Assert.True(host.RunUntil(() => Overlay(host, "YouForfeited")));
-            Assert.True(host.RunUntil(() => host.CurrentMenu == "ResultScreen"));
+            Forfeit(host);
         }
         finally { Harness.Stop(server); }
     }

@@ -13,19 +13,20 @@ public class SeasonTests
         Assert.True(host.RunUntil(() => host.CurrentMenu == menu), command + ": " + host.CurrentMenu);
     }
 
-    // Signs up through the menus up to CreateClubMenu (England).
-    internal static void SignUp(Host host, string email)
+    // Signs up through the menus up to CreateClubMenu for the country.
+    internal static Host SignUp(Host host, string email, string country = "ENG")
     {
         Go(host, "OnEmailSignupButton", "CreateAccountMenu");
-        foreach (string line in new[] { "set EmailField " + email, "set PasswordField Secret1!x", "set PasswordConfirmField Secret1!x", "OnChange" }) host.Execute(line);
+        foreach (string line in new[] { "set EmailField " + email, "set PasswordField Secret1!x", "set PasswordConfirmField Secret1!x" }) host.Execute(line);
         Go(host, "OnCreateAccountButton", "CountrySelectionMenu");
-        Go(host, "OnFlagClick ENG", "CreateClubMenu");
+        Go(host, "OnFlagClick " + country, "CreateClubMenu");
+        return host;
     }
 
     // The user's club gets id 10, first of the lower league.
     internal static void CreateClub(Host host)
     {
-        foreach (string line in new[] { "set ClubNameField Season XI", "set CityNameField Testford", "OnChange" }) host.Execute(line);
+        foreach (string line in new[] { "set ClubNameField Season XI", "set CityNameField Testford" }) host.Execute(line);
         Go(host, "OnCreateClubButton", "LeagueTableScreen");
     }
 
