@@ -32,8 +32,8 @@ public class CompositeTexture : ScriptableObject, ILoadable
     private LoadHandle loadHandle;
 
     /// <summary>
-    /// Raised once the composite is built. Subscribers are not removed here, so each call to
-    /// Load(ILoader) adds another one.
+    /// Raised once the composite is built. Subscribers are removed once it is raised, so each
+    /// loader added by Load(ILoader) hears of one build only.
     /// </summary>
     [NonSerialized]
     public TextureUpdateAction TextureUpdated;
@@ -88,10 +88,10 @@ public class CompositeTexture : ScriptableObject, ILoadable
     public void Load()
     {
         // While a build is in flight, loadHandle is set, so repeated calls do not start a second
-        // load.
+        // load. The handle sets it itself, so a build that finishes at once clears it again.
         if (loadHandle == null)
         {
-            loadHandle = new LoadHandle(this);
+            new LoadHandle(this);
         }
     }
     
@@ -124,6 +124,7 @@ public class CompositeTexture : ScriptableObject, ILoadable
         public LoadHandle(CompositeTexture t)
         {
             CompositeTexture = t;
+            CompositeTexture.loadHandle = this;
 
             // No layers gives a plain background-coloured texture.
             if (CompositeTexture.Layers == null || CompositeTexture.Layers.Length == 0)
@@ -150,11 +151,15 @@ public class CompositeTexture : ScriptableObject, ILoadable
                 AsyncOperationHandle<Texture2D> handle =
                     Addressables.LoadAssetAsync<Texture2D>(layer.Texture);
                 // A handle that is already done is used at once, and the check after the loop
-                // builds the texture if every layer completed this way.
+                // builds the texture if every layer completed this way. A failed one leaves its
+                // slot null.
                 if (handle.IsDone) {
                     Debug.Log("HERE " + handle.DebugName);
-                    textures[layerNumber] = ResizeTexture(handle.Result, layer);
-                    Addressables.Release(handle.Result);
+                    if (handle.Status == AsyncOperationStatus.Succeeded)
+                    {
+                        textures[layerNumber] = ResizeTexture(handle.Result, layer);
+                        Addressables.Release(handle.Result);
+                    }
                     ++texturesLoaded;
                 }
                 else
@@ -165,17 +170,17 @@ public class CompositeTexture : ScriptableObject, ILoadable
                         {
                             textures[layerNumber] = ResizeTexture(oh.Result, layer);
                             Addressables.Release(oh.Result);
-                            ++texturesLoaded;
-                            // Only the last callback to finish builds the texture. A failed load
-                            // is never counted, so in that case the build does not happen.
-                            if (texturesLoaded == CompositeTexture.Layers.Length)
-                            {
-                                BuildTexture();
-                            }
                         }
                         else
                         {
                             Debug.LogError("Failed to load Asset [" + layer.Texture + "]");
+                        }
+                        // Only the last callback to finish builds the texture. A failed load is
+                        // counted too, with its slot left null, so the build still happens.
+                        ++texturesLoaded;
+                        if (texturesLoaded == CompositeTexture.Layers.Length)
+                        {
+                            BuildTexture();
                         }
                     };
                 }
@@ -307,11 +312,16 @@ public class CompositeTexture : ScriptableObject, ILoadable
             }
             textures = null;
 
-            // Texture is assigned only when someone has subscribed.
+            // The previous composite is no longer needed once the new one replaces it.
+            if (CompositeTexture.Texture != null)
+            {
+                Destroy(CompositeTexture.Texture);
+            }
+            CompositeTexture.Texture = Texture;
             if (CompositeTexture.TextureUpdated != null)
             {
-                CompositeTexture.Texture = Texture;
                 CompositeTexture.TextureUpdated(CompositeTexture, Texture);
+                CompositeTexture.TextureUpdated = null;
             }
 
             // Clearing loadHandle allows a later Load to rebuild once something is marked dirty

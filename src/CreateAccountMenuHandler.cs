@@ -132,11 +132,10 @@ public class CreateAccountMenuHandler : CricketMenu
         var message = (CreateUserFailMessage)m;
         CreateAccountButton.interactable = true;
         BackButton.interactable = true;
-        // Reasons starting with "password" only rewrite the reason field and return, so no text is
-        // shown on the form for them.
+        // Reasons starting with "password" all show one text.
         if (message.reason.StartsWith("password"))
         {
-            message.reason = "Invalid password";
+            Message.SetText("Invalid password");
             return;
         }
         switch (message.reason)

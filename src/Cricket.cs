@@ -53,11 +53,11 @@ class Scorer
         this.Clubs = new Club[2];
         this.Clubs[0] = game.Clubs[fixture.HomeClubId];
         this.Clubs[1] = game.Clubs[fixture.AwayClubId];
-        // When the fixture has a list, this is the same list object, so deliveries added live in
-        // HandleDeliveryMessage also land in the fixture.
+        // This is the fixture's list object (a new one is given to a fixture without one), so
+        // deliveries added live in HandleDeliveryMessage also land in the fixture.
         this.Deliveries = this.Fixture.Deliveries;
         if (this.Deliveries == null) {
-            this.Deliveries = new List<Delivery>();
+            this.Fixture.Deliveries = this.Deliveries = new List<Delivery>();
         }
         
         Clear();

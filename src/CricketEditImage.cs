@@ -39,9 +39,10 @@ public class CricketEditImage : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     public void OnPointerDown(PointerEventData eventData)
     {
         // Only pointer ids 0 and 1 are tracked, because they index the two-slot lastPosition
-        // array.
-        if (eventData.pointerId > 1) return;
-        TransformMousePosition(eventData, out lastPosition[eventData.pointerId]);
+        // array; the left mouse button (id -1) takes slot 0, and other mouse buttons are ignored.
+        int id = eventData.pointerId == -1 ? 0 : eventData.pointerId;
+        if (id < 0 || id > 1) return;
+        TransformMousePosition(eventData, out lastPosition[id]);
         ++touchCount;
         if (touchCount == 2)
         {
@@ -54,15 +55,16 @@ public class CricketEditImage : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
     public void OnPointerUp(PointerEventData eventData)
     {
-        if (eventData.pointerId > 1) return;
-        TransformMousePosition(eventData, out lastPosition[eventData.pointerId]);
+        int id = eventData.pointerId == -1 ? 0 : eventData.pointerId;
+        if (id < 0 || id > 1) return;
+        TransformMousePosition(eventData, out lastPosition[id]);
         --touchCount;
     }
 
     public void OnDrag(PointerEventData eventData)
     {
-        int id = eventData.pointerId;
-        if (id > 1) return;
+        int id = eventData.pointerId == -1 ? 0 : eventData.pointerId;
+        if (id < 0 || id > 1) return;
 
         Vector2 position;
         TransformMousePosition(eventData, out position);

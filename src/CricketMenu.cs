@@ -53,10 +53,11 @@ public class CricketMenu : MonoBehaviour {
 
     public void TabRight() {
         Debug.Log("TAB RIGHT ==>");
-        // With nothing selected, Tab falls back to FirstSelectable, which throws if that field is
-        // unset.
+        // With nothing selected, Tab falls back to FirstSelectable, if that field is set.
         if (EventSystem.current.currentSelectedGameObject == null) {
-            SelectGameObject(FirstSelectable);
+            if (FirstSelectable) {
+                SelectGameObject(FirstSelectable);
+            }
         }
         else {
             Selectable component = EventSystem.current.currentSelectedGameObject.GetComponent<Selectable>();
@@ -88,9 +89,9 @@ public class CricketMenu : MonoBehaviour {
         EventSystem.current.SetSelectedGameObject(selectable.gameObject);
         inputField = selectable as InputField;
         if (inputField) {
-            // A null pointer event is passed to make the field behave as if clicked, so it takes
-            // focus just as a tap would.
-            inputField.OnPointerClick(null);
+            // A left-button pointer event is passed to make the field behave as if clicked, so it
+            // takes focus just as a tap would.
+            inputField.OnPointerClick(new PointerEventData(EventSystem.current));
             inputField.ActivateInputField();
         }
     }

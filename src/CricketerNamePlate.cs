@@ -40,9 +40,9 @@ public class CricketerNamePlate : MonoBehaviour
     private RectTransform barRect;
     private float barWidth;
     private float barHeight;
-    private int skillView;
-    private bool isInteractable;
-    private int slot;
+    private int skillView = Skill.BATTER;
+    private bool isInteractable = true;
+    private int slot = SLOT_NONE;
 
     /// <summary>
     /// Runs once, on the first SetCricketerCard, while the bar still has its full size.
@@ -52,9 +52,6 @@ public class CricketerNamePlate : MonoBehaviour
         barRect = PowerBar.GetComponent<RectTransform>();
         barWidth = barRect.rect.width;
         barHeight = barRect.rect.height;
-        skillView = Skill.BATTER;
-        slot = SLOT_NONE;
-        isInteractable = true;
     }
 
     public void SetSlot(int slot)

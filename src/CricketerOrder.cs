@@ -143,6 +143,7 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     public void RevertDrop()
     {
         namePlates[orderPos].gameObject.SetActive(true);
+        placeHolderNamePlate.SetActive(false);
         dropCricketerCard = null;
         orderPos = -1;
     }
@@ -354,9 +355,10 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
             return;
         }
 
-        // Releasing outside the rows returns the item to where it came from.
+        // Releasing outside the rows returns the item to where it came from. A dragged plate is
+        // out of the list, so its last row is one past the rest.
         int index = (int)(-position.y / namePlateSize.y);
-        if (index < 0 || index >= namePlates.Count)
+        if (index < 0 || index >= namePlates.Count + (dragPlate != null ? 1 : 0))
         {
             index = originalPosition;
         }

@@ -157,7 +157,7 @@ public class LeagueTableScreenHandler : CricketMenu
         {
             return 1;
         }
-        return -1;
+        return a.Id > b.Id ? -1 : 0;
     }
 
     public void OnSquadButton()

@@ -50,9 +50,8 @@ public class Main : MonoBehaviour, ILoader {
 
     public void Start()
     {
-        // deltaTime is tiny on the first frame, so this seed takes few distinct values, e.g. 0.016
-        // s gives 16.
-        int seed = (int)(Time.deltaTime * 1000);
+        // The clock's milliseconds since start-up differ from launch to launch.
+        int seed = System.Environment.TickCount;
         Debug.Log("Main - Start. Seed = " + seed);
         UnityEngine.Random.InitState(seed);
     }

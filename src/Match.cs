@@ -123,6 +123,7 @@ public class Match
     {
         WinningTeam = msg.winningTeam;
         EndType = msg.endType;
+        isForfeited = msg.endType == MATCH_END_FORFEIT;
     }
 
     public void HandleMatchAutoRequest(MatchAutoRequestMessage msg)

@@ -326,8 +326,8 @@ public class NetworkManager : MonoBehaviour  {
 				LoginResultMessage loginResultMessage=JsonConvert.DeserializeObject<LoginResultMessage>(str);
 				HandleCallback(loginResultMessage);
 				// The callback runs before session start, so listeners see the result before
-				// loggedIn can change.
-				HandleSessionStart();
+				// loggedIn can change; a failed login starts no session.
+				if (loginResultMessage.result) HandleSessionStart();
 				break;
 			case (byte)CricketMessage.CREATE_USER_SUCCESS:
 				// The order is the reverse of LOGIN_RESULT: session start happens before the

@@ -321,6 +321,7 @@ public class PlayerSelector : MonoBehaviour,
     {
         if (this.dragNamePlate != null) {
             this.dragNamePlate.transform.SetParent(null, false);
+            Destroy(this.dragNamePlate.gameObject);
             this.dragNamePlate = null;
         }
         if (this.highlightCard != null) {

@@ -76,8 +76,11 @@ public class PortraitMenuHandler : CricketMenu
                 Debug.Log("PhotoPickCallback(" + path + ")");
 
                 // A gallery photo keeps its own aspect, so unlike LoadCricketer the height is not
-                // scaled by 3/2.
-                sourceTexture = NativeGallery.LoadImageAtPath(path, -1, false, true);
+                // scaled by 3/2. A cancelled pick (null path) or an image that fails to load
+                // leaves the current texture as it is.
+                Texture2D photo = path == null ? null : NativeGallery.LoadImageAtPath(path, -1, false, true);
+                if (photo == null) return;
+                sourceTexture = photo;
                 cardTransform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
                 sourceTexture.name = "Photo";
                 CricketEditImage.SetZoom(1.0f);

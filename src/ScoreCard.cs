@@ -203,9 +203,10 @@ public class ScoreCard : MonoBehaviour
         }
 
         int r = extras.Runs + extras.Extras;
-        if (score2.Overs > 0) {
-            // Run rate divides by whole overs only, so partial balls are left out.
-            oversText += string.Format(" (RR: {0:F2})", ((float)r / score2.Overs));
+        // Run rate counts the balls of a partial over as sixths of an over.
+        float overs = score2.Overs + score2.OversBalls / 6f;
+        if (overs > 0) {
+            oversText += string.Format(" (RR: {0:F2})", ((float)r / overs));
         }
 
         table.SetCell(1, oversText);

@@ -14,14 +14,15 @@ public class ScrollList : MonoBehaviour, IBeginDragHandler, IDragHandler
 
     public void Start()
     {
-        // Sets the starting scroll position to the top limit.
+        // Sets the starting scroll position to the top limit, and caches the container rect for a
+        // drag that comes before any dimension change.
+        containerRectTransform = GetComponent<RectTransform>();
         Scrollable.transform.localPosition = new Vector3(0, -this.Top, Scrollable.transform.localPosition.z);
     }
 
     public void OnRectTransformDimensionsChange()
     {
-        // The container rect is cached here. UpdatePosition relies on it, so a drag arriving
-        // before any dimension change would find it unset.
+        // The container rect is cached here too, for UpdatePosition.
         containerRectTransform = GetComponent<RectTransform>();
         Scrollable.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, containerRectTransform.sizeDelta.x);
         this.UpdatePosition(0);

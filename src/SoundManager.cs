@@ -279,7 +279,11 @@ public class SoundManager : MonoBehaviour {
         // Loop to next in play-list, otherwise loops same track
         if (MusicClipsPlaying!=null) {
             if (!MusicSource.isPlaying) {
-                if (MusicClipsPlaying.Length>0) MusicPlay(MusicClipsPlaying);
+                // Stopping first clears the clip, so a pick of the same track starts it again.
+                if (MusicClipsPlaying.Length>0) {
+                    MusicStop();
+                    MusicPlay(MusicClipsPlaying);
+                }
             }
         }
 

@@ -22,11 +22,13 @@ public class TelegramPairWithClubsDialog : Dialog
     {
         // Cancelling throws away the pending pair token.
         Main.Instance.GetSession().SetPairToken(null);
+        NetworkManager.Instance.RemoveListener(79, this.HandlePairResult);
         this.OnClose();
     }
 
     private void HandlePairResult(byte type, object o)
     {
+        NetworkManager.Instance.RemoveListener(79, this.HandlePairResult);
         OnClose();
     }
 }

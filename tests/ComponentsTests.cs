@@ -183,13 +183,21 @@ public class ComponentsTests
       var red = new AssetReference("left_half_red"); // 4x4: left half opaque red, right half clear
       var layered = Composite(new() { Texture = red }, new() { Texture = red, Position = new Vector2Int(4, 4), FlipX = true, Opacity = 0.5f });
       var plain = Composite();
+      var missing = Composite(new CompositeTexture.Layer { Texture = new AssetReference("no_such_texture") }); // fails to load: background only
       int count = Main.Instance.GetLoadCount();
-      Main.Instance.Load(layered);
-      Main.Instance.Load(plain);
-      Assert.True(host.RunUntil(() => Main.Instance.GetLoadCount() == count + 2));
+      foreach (var ct in new[] { layered, plain, missing }) Main.Instance.Load(ct);
+      Assert.True(host.RunUntil(() => Main.Instance.GetLoadCount() == count + 3));
       Color32 b = new(0, 0, 255, 255), r = new(254, 0, 0, 255), h = new(127, 0, 127, 255);
       Assert.Equal(new[] { r, b, b, b, r, b, b, b, b, b, b, h, b, b, b, h }, layered.Texture.GetPixels32());
       Assert.Equal(Enumerable.Repeat(b, 16), plain.Texture.GetPixels32());
+      Assert.Equal(Enumerable.Repeat(b, 16), missing.Texture.GetPixels32());
+      // Marked dirty, a composite built at once builds again; one loaded with no loader still gets its texture.
+      plain.OnValidate();
+      Main.Instance.Load(plain);
+      Assert.True(host.RunUntil(() => Main.Instance.GetLoadCount() == count + 4));
+      var alone = Composite();
+      alone.Load();
+      Assert.Equal(Enumerable.Repeat(b, 16), alone.Texture.GetPixels32());
     }
     finally { Harness.Stop(server); }
   }
@@ -269,5 +277,10 @@ public class ComponentsTests
     Assert.Equal((-10f, 200f), (s.localPosition.y, RT(s).sizeDelta.x));
     float Drag(float y) { list.OnBeginDrag(new(null)); list.OnDrag(new(null) { position = new(0, y) }); return s.localPosition.y; }
     Assert.Equal((140f, 220f, -10f), (Drag(100), Drag(100), Drag(-400)));
+    var early = Add<ScrollList>("Early"); // dragged before any size change
+    Kids(early.Scrollable.transform, 1)[0].anchoredPosition = new(0, -500);
+    Engine.Step(Dt);
+    early.OnDrag(new(null) { position = new(0, 100) });
+    Assert.Equal(150f, early.Scrollable.transform.localPosition.y);
   }
 }

@@ -185,6 +185,7 @@ public class MatchTests
             host.Execute("OnGoButton");
             Assert.Equal("Waiting..", screen.ButtonText.text);
             Forfeit(host);
+            Assert.True(match.isForfeited);
         }
         finally { Harness.Stop(server); }
     }

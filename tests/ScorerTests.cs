@@ -52,6 +52,8 @@ public class ScorerTests
         Assert.Equal("c Safehands b Quick", scorer.BatterScores[0][1].OutDescription);
         Assert.Equal(new[] { 2, 3 }, scorer.CurrentBatters.ConvertAll(b => b.Cricketer.Id));
         Assert.False(scorer.IsEndOfInnings());
+        // A fixture without a list shares the scorer's, so a replay of it is finished at once.
+        Assert.True(NewScorer(null).IsFinished());
     }
 
     [Fact]

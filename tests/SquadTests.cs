@@ -100,7 +100,6 @@ public class SquadTests
         Texture2D picture = new Texture2D(2, 1);
         picture.SetPixels32(new[] { new Color32(255, 0, 0, 255), new Color32(0, 0, 255, 255) });
         File.WriteAllBytes(photo, picture.EncodeToPNG());
-        Environment.SetEnvironmentVariable("CRICKET_GALLERY_IMAGE", photo);
         Squad(host);
         Go(host, "OnPortraitClick", "PortraitMenu");
         host.Frame();
@@ -109,10 +108,16 @@ public class SquadTests
         RawImage card = host.Menu<PortraitMenuHandler>().OffscreenCard.GetComponent<RawImage>();
         RectTransform rect = card.GetComponent<RectTransform>();
         Assert.Equal((Session.GetCricketerTexture(id, 0), new Vector2(256, 384)), (card.texture, rect.sizeDelta));
+        // A cancelled pick (no image set) leaves the portrait as it is.
+        Assert.Equal(("", Session.GetCricketerTexture(id, 0)), (host.Execute("OnUsePhotoButton"), card.texture));
+        Environment.SetEnvironmentVariable("CRICKET_GALLERY_IMAGE", photo);
         Do(host, "OnUsePhotoButton", "OnFlipHorizontalButton", "OnRotateCWButton", "down CricketEditImage 0 0", "move CricketEditImage 40 20",
             "down CricketEditImage 140 20 1", "move CricketEditImage 240 20 1", "up CricketEditImage 240 20 1", "up CricketEditImage 40 20");
         Assert.Equal((255, 270f, new Vector3(20, 10, 0), new Vector2(4, 2)),
             (((Texture2D)card.texture).GetPixels32()[1].r, rect.localRotation.eulerAngles.z, rect.localPosition, rect.sizeDelta));
+        // The left mouse button (pointer id -1) pans as a finger does.
+        Do(host, "down CricketEditImage 0 0 -1", "move CricketEditImage 20 20 -1", "up CricketEditImage 20 20 -1");
+        Assert.Equal(new Vector3(30, 20, 0), rect.localPosition);
         Squad(host, "OnAcceptButton");
         Wait(host, kept);
         Texture2D sent = new Texture2D(2, 2);
@@ -150,17 +155,21 @@ public class SquadTests
             Assert.Equal(cards.OrderByDescending(c => c.SkillValues[0]).ThenBy(c => c.Id), cards);
             int[] b = Session.Game.Batters.Select(c => c.Id).ToArray();
             int outside = Array.FindIndex(cards, c => !b.Contains(c.Id)), y = -100 * outside - 50;
-            // A card onto row 2, plate 3 to row 7, the keeper's icon (row 5) onto bowler 1's plate (row 6).
+            // A card over row 2 and out again leaves no placeholder shown.
+            Do(host, $"down PlayerSelector 0 {y}", $"move PlayerSelector 101 {y}", "move PlayerSelector 50 -250", "move PlayerSelector 50 250", "up PlayerSelector 50 250");
+            Assert.False(host.Menu<MatchOrdersScreenHandler>().PlayerSelector.BattingOrder.transform.Find("PlaceHolderNamePlate(Clone)").gameObject.activeSelf);
+            // A card onto row 2, plate 3 to row 7, the keeper's icon (row 5) onto bowler 1's plate (row 6), plate 0 to the last row.
             Do(host, $"down PlayerSelector 0 {y}", $"move PlayerSelector 101 {y}", "move PlayerSelector 50 -250", "up PlayerSelector 50 -250",
                 "down PlayerSelector.BattingOrder -10 -350", "move PlayerSelector.BattingOrder -10 -750", "up PlayerSelector.BattingOrder -10 -750",
-                "down PlayerSelector.BattingOrder 50 -550", "up PlayerSelector.BattingOrder 50 -650");
+                "down PlayerSelector.BattingOrder 50 -550", "up PlayerSelector.BattingOrder 50 -650",
+                "down PlayerSelector.BattingOrder -10 -50", "move PlayerSelector.BattingOrder -10 -1050", "up PlayerSelector.BattingOrder -10 -1050");
             Assert.Equal(0, sent);
             Go(host, "OnBackButton", "LeagueTableScreen");
             Assert.Equal(1, sent);
             Wait(host, () => On(server, u => u.Game.Wicketkeeper.Id == b[7]));
             // The server's GAME_DATA reply: the next visit shows the new order.
             Wait(host, () => Session.Game.Wicketkeeper.Id == b[7]);
-            Assert.Equal(new[] { b[0], b[1], cards[outside].Id, b[4], b[5], b[6], b[7], b[3], b[8], b[9], b[10] }, Session.Game.Batters.Select(c => c.Id));
+            Assert.Equal(new[] { b[1], cards[outside].Id, b[4], b[5], b[6], b[7], b[3], b[8], b[9], b[10], b[0] }, Session.Game.Batters.Select(c => c.Id));
             Assert.Equal(new[] { b[6], b[8], b[9], b[10], b[7] }, Session.Game.Bowlers.Append(Session.Game.Wicketkeeper).Select(c => c.Id));
             CricketerCard last = Orders(host).Last();
             last.OnPortraitClick();
