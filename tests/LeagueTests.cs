@@ -4,7 +4,7 @@ using CricketHost;
 using GameServerStandIn;
 using Xunit;
 
-// Issue 5: choose a country, create a club, the league table; and the world the server stand-in makes for it.
+// Choose a country, create a club, the league table; and the world the server stand-in makes for it.
 public class LeagueTests
 {
     static string CreateClub(Host host, string name, string city = "Testford")

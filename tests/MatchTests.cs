@@ -4,7 +4,7 @@ using CricketHost;
 using GameServerStandIn;
 using Xunit;
 
-// Issue 7: a match from the next fixture to the results, and the live Scorer rules it rests on.
+// A match from the next fixture to the results, and the live Scorer rules it rests on.
 public class MatchTests
 {
     static void Go(Host host, string command, string menu) => SeasonTests.Go(host, command, menu);

@@ -1,7 +1,7 @@
 using CricketHost;
 using Xunit;
 
-// Issue 10: pairing through a deep link, the debug dialog.
+// Pairing through a deep link, the debug dialog.
 public class PairTests
 {
     const string Link = "link https://app-host.example/app/telegram-pair/";

@@ -4,7 +4,7 @@ using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: the end of a season, and the promotion and relegation the server stand-in makes for it.
+// The end of a season, and the promotion and relegation the server stand-in makes for it.
 public class SeasonTests
 {
     internal static void Go(Host host, string command, string menu)

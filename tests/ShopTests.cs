@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 using static SeasonTests;
 
-// Issue 9: the gear shop, purchases (unpaid unless a test completes one), the store's and sign-in services' start.
+// The gear shop, purchases (unpaid unless a test completes one), the store's and sign-in services' start.
 public class ShopTests
 {
     // A new player with a club, on the gear shop opened from the league table.

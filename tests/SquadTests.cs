@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static SeasonTests;
 
-// Issue 6: the squad screen, skill upgrades, renames, the portrait and match orders.
+// The squad screen, skill upgrades, renames, the portrait and match orders.
 public class SquadTests
 {
     static void Play(string name, Action<GameServer, Host> test)

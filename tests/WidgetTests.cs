@@ -7,10 +7,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// More components that only scenes wire: built as a scene builds them, driven as its events drive them.
-public class Components2Tests
+// Widgets and helpers that only scenes wire: built as a scene builds them, driven as its events drive them.
+public class WidgetTests
 {
-  public Components2Tests() => Engine.Reset();
+  public WidgetTests() => Engine.Reset();
 
   static T Add<T>(Action<T> set = null) where T : Component
   {
