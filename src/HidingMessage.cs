@@ -19,14 +19,14 @@ public class HidingMessage : MonoBehaviour
     SetText("");
   }
 
-  public void SetText(string v)
+  public void SetText(string message)
   {
     Image image = GetComponent<Image>();
     // Empty text keeps a faint background at 0.1 alpha instead of hiding the panel.
-    if (v == "")
+    if (message == "")
       image.color = new Color(0, 0, 0, 0.1f);
     else
       image.color = new Color(0, 0, 0, 0.5f);
-    Text.text = v;
+    Text.text = message;
   }
 }

@@ -26,8 +26,7 @@ public class IAPManager : MonoBehaviour, IDetailedStoreListener
     {
         Instance = this;
 
-        var deserializer = new PayloadDeserializer();
-        this.appleAuthManager = new AppleAuthManager(deserializer);
+        this.appleAuthManager = new AppleAuthManager(new PayloadDeserializer());
 
         StandardPurchasingModule.Instance().useFakeStoreAlways = false;
         StandardPurchasingModule.Instance().useFakeStoreUIMode = FakeStoreUIMode.Default;
@@ -85,7 +84,7 @@ public class IAPManager : MonoBehaviour, IDetailedStoreListener
                     Debug.Log("Sign-in with Apple successfully done.");
                     // Send JWToken and authorization code to server
                     var msg = new LoginMessage();
-                    msg.authType = (byte) AuthTypes.Apple;
+                    msg.authType = AuthTypes.Apple;
                     msg.identity = idToken;
                     msg.authorization = authorizationCode;
                     NetworkManager.Instance.SendMessage(msg);
@@ -148,9 +147,9 @@ public class IAPManager : MonoBehaviour, IDetailedStoreListener
         return PurchaseProcessingResult.Pending;
     }
 
-    public void OnPurchaseFailed(Product product, PurchaseFailureReason p)
+    public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
     {
-        Debug.Log("IAPManager - OnPurchaseFailed: " + product.metadata.localizedTitle + " " + p);
+        Debug.Log("IAPManager - OnPurchaseFailed: " + product.metadata.localizedTitle + " " + failureReason);
     }
 
     public void OnInitializeFailed(InitializationFailureReason error, string message)

@@ -437,7 +437,7 @@ public class Main : MonoBehaviour, ILoader {
     }
 
     public Dialog ShowDialog(Dialog prefab) {
-        Dialog instance = Instantiate( prefab ) as Dialog;
+        Dialog instance = Instantiate( prefab );
         // Dialogs are parented beside the current menu, so they are removed along with its scene.
         instance.transform.SetParent( currentMenu.transform.parent, false);
         instance.Show();

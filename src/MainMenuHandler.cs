@@ -28,8 +28,8 @@ public class MainMenuHandler : CricketMenu
     /// </summary>
     private void HandleLoginResult(byte type, object m)
     {
-        var rm = (LoginResultMessage)m;
-        if (rm.result == true)
+        var loginResult = (LoginResultMessage)m;
+        if (loginResult.result == true)
         {
             if (GetSession().Game == null)
             {

@@ -9,6 +9,6 @@ public class MatchCreateMessage : CricketMessage
     public MatchCreateMessage(Club club) : base(MATCH_CREATE)
     {
         // A null club sends a null clubId instead of throwing.
-        clubId = club == null ? (string) null : club.Id.ToString();
+        clubId = club == null ? null : club.Id.ToString();
     }
 }

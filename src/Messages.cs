@@ -8,7 +8,7 @@ using System;
 public class CoinTossCallMessage : CricketMessage {
     public bool awayCalledHeads;
     
-    public CoinTossCallMessage() : base((byte)CricketMessage.COIN_TOSS_CALL) {
+    public CoinTossCallMessage() : base(CricketMessage.COIN_TOSS_CALL) {
     }
 }
 
@@ -19,14 +19,14 @@ public class CoinTossChoiceMessage : CricketMessage {
     /// <summary>
     /// True means the toss winner bats first.
     /// </summary>
-    public CoinTossChoiceMessage(bool batting) : base((byte)CricketMessage.COIN_TOSS_CHOICE) {
+    public CoinTossChoiceMessage(bool batting) : base(CricketMessage.COIN_TOSS_CHOICE) {
         choseToBat=batting;
     }
 }
 
 [Serializable]
 public class BatterReadyMessage : CricketMessage {
-    public BatterReadyMessage() : base((byte)CricketMessage.BATTER_READY) {
+    public BatterReadyMessage() : base(CricketMessage.BATTER_READY) {
     }
 }
 
@@ -34,13 +34,13 @@ public class BatterReadyMessage : CricketMessage {
 public class CommentaryMessage : CricketMessage {
     public string message;
     
-    public CommentaryMessage() : base((byte)CricketMessage.COMMENTARY) {
+    public CommentaryMessage() : base(CricketMessage.COMMENTARY) {
     }
 }
 
 [Serializable]
 public class BowlMessage : CricketMessage {
-    public BowlMessage() : base((byte)CricketMessage.BOWL) {
+    public BowlMessage() : base(CricketMessage.BOWL) {
     }
 }
 
@@ -48,7 +48,7 @@ public class BowlMessage : CricketMessage {
 public class CoinTossResultMessage : CricketMessage {
     public bool awayWonToss;
     
-    public CoinTossResultMessage() : base((byte)CricketMessage.COIN_TOSS_RESULT) {
+    public CoinTossResultMessage() : base(CricketMessage.COIN_TOSS_RESULT) {
     }
 }
 
@@ -59,6 +59,6 @@ public class CostsMessage : CricketMessage {
     /// </summary>
     public int []skillUpgradeCost;
 
-    public CostsMessage() : base((byte)CricketMessage.COSTS) {
+    public CostsMessage() : base(CricketMessage.COSTS) {
     }
 }

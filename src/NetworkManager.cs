@@ -73,62 +73,60 @@ public class NetworkManager : MonoBehaviour  {
 		listeners=new NetworkCallback[MAX_TYPES];
 		disabled=false;
 		loginError=null;
-		type_names[(byte)CricketMessage.LOGIN]="LOGIN";
-		type_names[(byte)CricketMessage.LOGIN_RESULT]="LOGIN_RESULT";
-		type_names[(byte)CricketMessage.SESSION_CREATE]="SESSION_CREATE";
-		type_names[(byte)CricketMessage.SESSION_CREATE_SUCCESS]="SESSION_CREATE_SUCCESS";
-		type_names[(byte)CricketMessage.SESSION_RESUME]="SESSION_RESUME";
-		type_names[(byte)CricketMessage.SESSION_RESUME_RESULT]="SESSION_RESUME_RESULT";
-		type_names[(byte)CricketMessage.SESSION_DESTROY]="SESSION_DESTROY";
-		type_names[(byte)CricketMessage.CREATE_USER]="CREATE_USER";
-		type_names[(byte)CricketMessage.CREATE_USER_SUCCESS]="CREATE_USER_SUCCESS";
-		type_names[(byte)CricketMessage.CREATE_USER_FAIL]="CREATE_USER_FAIL";
-		type_names[(byte)CricketMessage.SESSION_INFO]="SESSION_INFO";
-		type_names[(byte)CricketMessage.GAME_CREATE]="GAME_CREATE";
-		type_names[(byte)CricketMessage.GAME_CREATE_RESULT]="GAME_CREATE_RESULT";
-		type_names[(byte)CricketMessage.PING]="PING";
-		type_names[(byte)CricketMessage.LOAD_SQUAD]="LOAD_SQUAD";
-		type_names[(byte)CricketMessage.UPDATE_TEAM]="UPDATE_TEAM";
-		type_names[(byte)CricketMessage.USE_POWER_UP]="USE_POWER_UP";
-		type_names[(byte)CricketMessage.REWARD]="REWARD";
-		type_names[(byte)CricketMessage.MATCH_CREATE]="MATCH_CREATE";
-		type_names[(byte)CricketMessage.MATCH_CREATE_SUCCESS]="MATCH_CREATE_SUCCESS";
-		type_names[(byte)CricketMessage.MATCH_STATE]="MATCH_STATE";
-		type_names[(byte)CricketMessage.MATCH_FORFEIT]="MATCH_FORFEIT";
-        type_names[(byte)CricketMessage.MATCH_END]="MATCH_END";
-		type_names[(byte)CricketMessage.MATCH_RESUME]="MATCH_RESUME";
-		type_names[(byte)CricketMessage.MATCH_AUTO_REQUEST]="MATCH_AUTO_REQUEST";
-		type_names[(byte)CricketMessage.MATCH_AUTO_RESPONSE]="MATCH_AUTO_RESPONSE";
-		type_names[(byte)CricketMessage.NEXT_FIXTURE]="NEXT_FIXTURE";
-		type_names[(byte)CricketMessage.NEXT_SEASON]="NEXT_SEASON";
-		type_names[(byte)CricketMessage.NEXT_SEASON_RESULT]="NEXT_SEASON_RESULT";
-		type_names[(byte)CricketMessage.COIN_TOSS_CALL]="COIN_TOSS_CALL";
-		type_names[(byte)CricketMessage.COIN_TOSS_RESULT]="COIN_TOSS_RESULT";
-		type_names[(byte)CricketMessage.COIN_TOSS_CHOICE]="COIN_TOSS_CHOICE";
-		type_names[(byte)CricketMessage.INNINGS_START]="INNINGS_START";
-		type_names[(byte)CricketMessage.CRICKETER_IMAGE]="CRICKETER_IMAGE";
-		type_names[(byte)CricketMessage.OVER_START]="OVER_START";
-		// INNINGS_START is also set above; the second write stores the same name.
-		type_names[(byte)CricketMessage.INNINGS_START]="INNINGS_START";
-		type_names[(byte)CricketMessage.INNINGS_END]="INNINGS_END";
-		type_names[(byte)CricketMessage.DELIVERY_END]="DELIVERY_END";
-		type_names[(byte)CricketMessage.BOWL]="BOWL";
-		type_names[(byte)CricketMessage.DELIVERY]="DELIVERY";
-		type_names[(byte)CricketMessage.DELIVERY_START]="DELIVERY_START";
-		type_names[(byte)CricketMessage.BATTER_READY]="BATTER_READY";
-		type_names[(byte)CricketMessage.MATCH_READY]="MATCH_READY";
-		type_names[(byte)CricketMessage.OVER_END]="OVER_END";
-		type_names[(byte)CricketMessage.COMMENTARY]="COMMENTARY";
-		type_names[(byte)CricketMessage.SUPER_OVER]="SUPER_OVER";
-		type_names[(byte)CricketMessage.IN_APP_PURCHASE]="IN_APP_PURCHASE";
-		type_names[(byte)CricketMessage.IN_APP_PURCHASE_RESULT]="IN_APP_PURCHASE_RESULT";
-		type_names[(byte)CricketMessage.GAME_DATA]="GAME_DATA";
-        type_names[(byte)CricketMessage.COSTS]="COSTS";
-        type_names[(byte)CricketMessage.UPGRADE_SKILL]="UPGRADE_SKILL";
-        type_names[(byte)CricketMessage.CRICKETER_UPDATE_NAME]="CRICKETER_UPDATE_NAME";
-        type_names[(byte)CricketMessage.STATISTICS_MATCH]="STATISTICS_MATCH";
-        type_names[(byte)CricketMessage.NOTIFICATION_PERMISSION]="NOTIFICATION_PERMISSION";
-        type_names[(byte)CricketMessage.FOCUS]="FOCUS";
+		type_names[CricketMessage.LOGIN]="LOGIN";
+		type_names[CricketMessage.LOGIN_RESULT]="LOGIN_RESULT";
+		type_names[CricketMessage.SESSION_CREATE]="SESSION_CREATE";
+		type_names[CricketMessage.SESSION_CREATE_SUCCESS]="SESSION_CREATE_SUCCESS";
+		type_names[CricketMessage.SESSION_RESUME]="SESSION_RESUME";
+		type_names[CricketMessage.SESSION_RESUME_RESULT]="SESSION_RESUME_RESULT";
+		type_names[CricketMessage.SESSION_DESTROY]="SESSION_DESTROY";
+		type_names[CricketMessage.CREATE_USER]="CREATE_USER";
+		type_names[CricketMessage.CREATE_USER_SUCCESS]="CREATE_USER_SUCCESS";
+		type_names[CricketMessage.CREATE_USER_FAIL]="CREATE_USER_FAIL";
+		type_names[CricketMessage.SESSION_INFO]="SESSION_INFO";
+		type_names[CricketMessage.GAME_CREATE]="GAME_CREATE";
+		type_names[CricketMessage.GAME_CREATE_RESULT]="GAME_CREATE_RESULT";
+		type_names[CricketMessage.PING]="PING";
+		type_names[CricketMessage.LOAD_SQUAD]="LOAD_SQUAD";
+		type_names[CricketMessage.UPDATE_TEAM]="UPDATE_TEAM";
+		type_names[CricketMessage.USE_POWER_UP]="USE_POWER_UP";
+		type_names[CricketMessage.REWARD]="REWARD";
+		type_names[CricketMessage.MATCH_CREATE]="MATCH_CREATE";
+		type_names[CricketMessage.MATCH_CREATE_SUCCESS]="MATCH_CREATE_SUCCESS";
+		type_names[CricketMessage.MATCH_STATE]="MATCH_STATE";
+		type_names[CricketMessage.MATCH_FORFEIT]="MATCH_FORFEIT";
+        type_names[CricketMessage.MATCH_END]="MATCH_END";
+		type_names[CricketMessage.MATCH_RESUME]="MATCH_RESUME";
+		type_names[CricketMessage.MATCH_AUTO_REQUEST]="MATCH_AUTO_REQUEST";
+		type_names[CricketMessage.MATCH_AUTO_RESPONSE]="MATCH_AUTO_RESPONSE";
+		type_names[CricketMessage.NEXT_FIXTURE]="NEXT_FIXTURE";
+		type_names[CricketMessage.NEXT_SEASON]="NEXT_SEASON";
+		type_names[CricketMessage.NEXT_SEASON_RESULT]="NEXT_SEASON_RESULT";
+		type_names[CricketMessage.COIN_TOSS_CALL]="COIN_TOSS_CALL";
+		type_names[CricketMessage.COIN_TOSS_RESULT]="COIN_TOSS_RESULT";
+		type_names[CricketMessage.COIN_TOSS_CHOICE]="COIN_TOSS_CHOICE";
+		type_names[CricketMessage.INNINGS_START]="INNINGS_START";
+		type_names[CricketMessage.CRICKETER_IMAGE]="CRICKETER_IMAGE";
+		type_names[CricketMessage.OVER_START]="OVER_START";
+		type_names[CricketMessage.INNINGS_END]="INNINGS_END";
+		type_names[CricketMessage.DELIVERY_END]="DELIVERY_END";
+		type_names[CricketMessage.BOWL]="BOWL";
+		type_names[CricketMessage.DELIVERY]="DELIVERY";
+		type_names[CricketMessage.DELIVERY_START]="DELIVERY_START";
+		type_names[CricketMessage.BATTER_READY]="BATTER_READY";
+		type_names[CricketMessage.MATCH_READY]="MATCH_READY";
+		type_names[CricketMessage.OVER_END]="OVER_END";
+		type_names[CricketMessage.COMMENTARY]="COMMENTARY";
+		type_names[CricketMessage.SUPER_OVER]="SUPER_OVER";
+		type_names[CricketMessage.IN_APP_PURCHASE]="IN_APP_PURCHASE";
+		type_names[CricketMessage.IN_APP_PURCHASE_RESULT]="IN_APP_PURCHASE_RESULT";
+		type_names[CricketMessage.GAME_DATA]="GAME_DATA";
+        type_names[CricketMessage.COSTS]="COSTS";
+        type_names[CricketMessage.UPGRADE_SKILL]="UPGRADE_SKILL";
+        type_names[CricketMessage.CRICKETER_UPDATE_NAME]="CRICKETER_UPDATE_NAME";
+        type_names[CricketMessage.STATISTICS_MATCH]="STATISTICS_MATCH";
+        type_names[CricketMessage.NOTIFICATION_PERMISSION]="NOTIFICATION_PERMISSION";
+        type_names[CricketMessage.FOCUS]="FOCUS";
 	}
 	
 	/// <summary>
@@ -314,171 +312,171 @@ public class NetworkManager : MonoBehaviour  {
 		Session session=Main.Instance.GetSession();
 		
 		switch (type) {
-			case (byte)CricketMessage.SESSION_CREATE_SUCCESS:
+			case CricketMessage.SESSION_CREATE_SUCCESS:
 				SessionCreateSuccessMessage sessionCreateSuccessMessage=JsonConvert.DeserializeObject<SessionCreateSuccessMessage>(str);
 				Main.Instance.OnSessionCreateSuccess(sessionCreateSuccessMessage);
 				break;
-			case (byte)CricketMessage.SESSION_RESUME_RESULT:
+			case CricketMessage.SESSION_RESUME_RESULT:
 				SessionResumeResultMessage sessionResumeResultMessage=JsonConvert.DeserializeObject<SessionResumeResultMessage>(str);
 				Main.Instance.OnSessionResumeResult(sessionResumeResultMessage);
 				break;
-			case (byte)CricketMessage.LOGIN_RESULT:
+			case CricketMessage.LOGIN_RESULT:
 				LoginResultMessage loginResultMessage=JsonConvert.DeserializeObject<LoginResultMessage>(str);
 				HandleCallback(loginResultMessage);
 				// The callback runs before session start, so listeners see the result before
 				// loggedIn can change; a failed login starts no session.
 				if (loginResultMessage.result) HandleSessionStart();
 				break;
-			case (byte)CricketMessage.CREATE_USER_SUCCESS:
+			case CricketMessage.CREATE_USER_SUCCESS:
 				// The order is the reverse of LOGIN_RESULT: session start happens before the
 				// listener callback.
 				HandleSessionStart();
 				CreateUserSuccessMessage createUserSuccessMessage=JsonConvert.DeserializeObject<CreateUserSuccessMessage>(str);
 				HandleCallback(createUserSuccessMessage);
 				break;
-			case (byte)CricketMessage.CREATE_USER_FAIL:
+			case CricketMessage.CREATE_USER_FAIL:
 				HandleCallback(JsonConvert.DeserializeObject<CreateUserFailMessage>(str));
 				break;
-			case (byte)CricketMessage.GAME_CREATE_RESULT:
+			case CricketMessage.GAME_CREATE_RESULT:
 				HandleCallback(JsonConvert.DeserializeObject<GameCreateResultMessage>(str));
 				break;
-			case (byte)CricketMessage.MATCH_CREATE_SUCCESS:
+			case CricketMessage.MATCH_CREATE_SUCCESS:
 				MatchCreateSuccessMessage matchCreateSuccessMessage=JsonConvert.DeserializeObject<MatchCreateSuccessMessage>(str);
 				session.HandleMatchCreateSuccess(matchCreateSuccessMessage);
 				HandleCallback(matchCreateSuccessMessage);
 				break;
-			case (byte)CricketMessage.SESSION_INFO:
+			case CricketMessage.SESSION_INFO:
 				SessionInfoMessage sessionInfoMessage=JsonConvert.DeserializeObject<SessionInfoMessage>(str);
 				session.HandleSessionInfo(sessionInfoMessage);
                 HandleCallback(sessionInfoMessage);
 				break;
-			case (byte)CricketMessage.MATCH_STATE:
+			case CricketMessage.MATCH_STATE:
 				MatchStateMessage matchStateMessage=JsonConvert.DeserializeObject<MatchStateMessage>(str);
 				session.Match.HandleMatchState(matchStateMessage);
 				HandleCallback(matchStateMessage);
 				break;
-			case (byte)CricketMessage.MATCH_RESUME:
+			case CricketMessage.MATCH_RESUME:
 				MatchResumeMessage matchResumeMessage=JsonConvert.DeserializeObject<MatchResumeMessage>(str);
 				HandleCallback(matchResumeMessage);
 				break;
-			case (byte)CricketMessage.COIN_TOSS_RESULT:
+			case CricketMessage.COIN_TOSS_RESULT:
 				HandleCallback(JsonConvert.DeserializeObject<CoinTossResultMessage>(str));
 				break;
-			case (byte)CricketMessage.COIN_TOSS_CHOICE:
+			case CricketMessage.COIN_TOSS_CHOICE:
 				HandleCallback(JsonConvert.DeserializeObject<CoinTossChoiceMessage>(str));
 				break;
-			case (byte)CricketMessage.INNINGS_START:
+			case CricketMessage.INNINGS_START:
 				InningsStartMessage inningsStartMessage=JsonConvert.DeserializeObject<InningsStartMessage>(str);
 				session.Match.HandleInningsStart(inningsStartMessage);
 				HandleCallback(inningsStartMessage);
 				break;
-			case (byte)CricketMessage.CRICKETER_IMAGE:
+			case CricketMessage.CRICKETER_IMAGE:
 				CricketerImageMessage cricketerImageMessage=JsonConvert.DeserializeObject<CricketerImageMessage>(str);
 				session.HandleCricketerImage(cricketerImageMessage, data);
 				HandleCallback(cricketerImageMessage);
 				break;
-			case (byte)CricketMessage.OVER_START:
+			case CricketMessage.OVER_START:
 				OverStartMessage overStartMessage=JsonConvert.DeserializeObject<OverStartMessage>(str);
 				session.Match.HandleOverStart(overStartMessage);
 				HandleCallback(overStartMessage);
 				break;
-			case (byte)CricketMessage.OVER_END:
+			case CricketMessage.OVER_END:
 				HandleCallback(JsonConvert.DeserializeObject<OverEndMessage>(str));
 				break;
-			case (byte)CricketMessage.NEXT_FIXTURE:
+			case CricketMessage.NEXT_FIXTURE:
 				HandleCallback(JsonConvert.DeserializeObject<NextFixtureMessage>(str));
 				break;
-			case (byte)CricketMessage.NEXT_SEASON_RESULT:
+			case CricketMessage.NEXT_SEASON_RESULT:
 				NextSeasonResultMessage nextSeasonResultMessage=JsonConvert.DeserializeObject<NextSeasonResultMessage>(str);
 				HandleCallback(nextSeasonResultMessage);
 				// Listeners are called before the session applies the result, unlike most cases
 				// here.
 				session.HandleNextSeasonResult(nextSeasonResultMessage);
 				break;
-			case (byte)CricketMessage.LOAD_SQUAD:
+			case CricketMessage.LOAD_SQUAD:
 				HandleCallback(JsonConvert.DeserializeObject<LoadSquadMessage>(str));
 				break;
-			case (byte)CricketMessage.UPGRADE_SKILL:
+			case CricketMessage.UPGRADE_SKILL:
 				HandleCallback(JsonConvert.DeserializeObject<UpgradeSkillMessage>(str));
 				break;
-			case (byte)CricketMessage.GAME_DATA:
+			case CricketMessage.GAME_DATA:
 				GameDataMessage gameDataMessage=JsonConvert.DeserializeObject<GameDataMessage>(str);
 				session.HandleGameData(gameDataMessage, data);
 				HandleCallback(gameDataMessage);
 				break;
-			case (byte)CricketMessage.BOWL:
+			case CricketMessage.BOWL:
 				HandleCallback(JsonConvert.DeserializeObject<BowlMessage>(str));
 				break;
-			case (byte)CricketMessage.DELIVERY:
+			case CricketMessage.DELIVERY:
 				DeliveryMessage deliveryMessage=JsonConvert.DeserializeObject<DeliveryMessage>(str);
 				session.Match.HandleDelivery(deliveryMessage);
 				HandleCallback(deliveryMessage);
 				break;
-			case (byte)CricketMessage.DELIVERY_START:
+			case CricketMessage.DELIVERY_START:
 				DeliveryStartMessage deliveryStartMessage=JsonConvert.DeserializeObject<DeliveryStartMessage>(str);
 				session.Match.HandleDeliveryStart(deliveryStartMessage);
 				HandleCallback(deliveryStartMessage);
 				break;
-			case (byte)CricketMessage.MATCH_READY:
+			case CricketMessage.MATCH_READY:
 				HandleCallback(JsonConvert.DeserializeObject<MatchReadyMessage>(str));
 				break;
-			case (byte)CricketMessage.COMMENTARY:
+			case CricketMessage.COMMENTARY:
 				HandleCallback(JsonConvert.DeserializeObject<CommentaryMessage>(str));
 				break;
-			case (byte)CricketMessage.BATTER_READY:
+			case CricketMessage.BATTER_READY:
 				BatterReadyMessage batterReadyMessage=JsonConvert.DeserializeObject<BatterReadyMessage>(str);
 				session.Match.HandleBatterReady(batterReadyMessage);
 				HandleCallback(batterReadyMessage);
 				break;
-			case (byte)CricketMessage.PING:
+			case CricketMessage.PING:
 				HandlePing();
 				break;
-			case (byte)CricketMessage.INNINGS_END:
+			case CricketMessage.INNINGS_END:
 				HandleCallback(JsonConvert.DeserializeObject<InningsEndMessage>(str));
 				break;
-			case (byte)CricketMessage.DELIVERY_END:
+			case CricketMessage.DELIVERY_END:
 				HandleCallback(JsonConvert.DeserializeObject<DeliveryEndMessage>(str));
 				break;
-			case (byte)CricketMessage.MATCH_END:
+			case CricketMessage.MATCH_END:
 				MatchEndMessage matchEndMessage=JsonConvert.DeserializeObject<MatchEndMessage>(str);
 				session.Match.HandleMatchEnd(matchEndMessage);
 				HandleCallback(matchEndMessage);
 				break;
-			case (byte)CricketMessage.SUPER_OVER:
+			case CricketMessage.SUPER_OVER:
 				HandleCallback(JsonConvert.DeserializeObject<SuperOverMessage>(str));
 				break;
-			case (byte)CricketMessage.IN_APP_PURCHASE_RESULT:
+			case CricketMessage.IN_APP_PURCHASE_RESULT:
 				InAppPurchaseResultMessage inAppPurchaseResultMessage=JsonConvert.DeserializeObject<InAppPurchaseResultMessage>(str);
 				session.HandleInAppPurchaseResult(inAppPurchaseResultMessage);
 				IAPManager.Instance.OnInAppPurchaseResultMessage(inAppPurchaseResultMessage.type, inAppPurchaseResultMessage);
 				HandleCallback(inAppPurchaseResultMessage);
 				break;
-			case (byte)CricketMessage.REWARD:
+			case CricketMessage.REWARD:
 				RewardMessage rewardMessage=JsonConvert.DeserializeObject<RewardMessage>(str);
 				session.HandleReward(rewardMessage);
 				HandleCallback(rewardMessage);
 				break;
-			case (byte)CricketMessage.COSTS:
+			case CricketMessage.COSTS:
 				CostsMessage costsMessage=JsonConvert.DeserializeObject<CostsMessage>(str);
 				session.HandleCosts(costsMessage);
 				HandleCallback(costsMessage);
 				break;
-			case (byte)CricketMessage.MATCH_AUTO_REQUEST:
+			case CricketMessage.MATCH_AUTO_REQUEST:
 				MatchAutoRequestMessage matchAutoRequestMessage=JsonConvert.DeserializeObject<MatchAutoRequestMessage>(str);
 				session.Match.HandleMatchAutoRequest(matchAutoRequestMessage);
 				HandleCallback(matchAutoRequestMessage);
 				break;
-			case (byte)CricketMessage.MATCH_AUTO_RESPONSE:
+			case CricketMessage.MATCH_AUTO_RESPONSE:
 				MatchAutoResponseMessage matchAutoResponseMessage=JsonConvert.DeserializeObject<MatchAutoResponseMessage>(str);
 				session.Match.HandleMatchAutoResponse(matchAutoResponseMessage);
 				HandleCallback(matchAutoResponseMessage);
 				break;
-			case (byte)CricketMessage.STATISTICS_MATCH:
+			case CricketMessage.STATISTICS_MATCH:
 				StatisticsMatchMessage statisticsMatchMessage=JsonConvert.DeserializeObject<StatisticsMatchMessage>(str);
 				session.Match.HandleStatisticsMatch(statisticsMatchMessage);
 				HandleCallback(statisticsMatchMessage);
 				break;
-			case (byte)CricketMessage.PAIR_RESULT:
+			case CricketMessage.PAIR_RESULT:
                 PairResultMessage pairResultMessage = JsonConvert.DeserializeObject<PairResultMessage>(str);
                 DeepLinkManager.Instance.HandlePairResult(pairResultMessage);
                 HandleCallback(pairResultMessage);
@@ -636,9 +634,9 @@ internal class WebSocketMessageTransport : IMessageTransport {
 		// Incoming frame layout is type byte, int32 msn, int32 payload length, UTF-8 JSON payload,
 		// int32 binary length, then binary bytes. A zero binary length gives null data.
 		while (readQueue.TryDequeue(out byte []packet))	{
-			MemoryStream stream=new MemoryStream(packet);
-			reader=new BinaryReader(stream, UTF8Encoding.UTF8);
-			stream.Position=0;
+			MemoryStream packetStream=new MemoryStream(packet);
+			reader=new BinaryReader(packetStream, UTF8Encoding.UTF8);
+			packetStream.Position=0;
 			
 			byte type=reader.ReadByte();
 			int msn=reader.ReadInt32();

@@ -8,9 +8,9 @@ public class ResultDialog : Dialog
     public UnityEvent OnClick;
     public TMP_Text Text;
 
-    internal void SetText(string debugText)
+    internal void SetText(string text)
     {
-        this.Text.text = debugText;
+        this.Text.text = text;
     }
 
     /// <summary>

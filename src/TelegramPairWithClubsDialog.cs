@@ -6,7 +6,7 @@ public class TelegramPairWithClubsDialog : Dialog
     public TMP_Text StatusText;
 
     /// <summary>
-    /// The dialog closes when a reply of message type 79 comes back, whatever that reply holds.
+    /// The dialog closes when a PAIR_RESULT reply comes back, whatever that reply holds.
     /// </summary>
     public void OnPair()
     {
@@ -14,7 +14,7 @@ public class TelegramPairWithClubsDialog : Dialog
         var m = new PairMessage();
         m.token = session.GetPairToken();
         var nm = NetworkManager.Instance;
-        nm.AddListener(79, this.HandlePairResult);
+        nm.AddListener(CricketMessage.PAIR_RESULT, this.HandlePairResult);
         nm.SendMessage(m);
     }
 
@@ -22,13 +22,13 @@ public class TelegramPairWithClubsDialog : Dialog
     {
         // Cancelling throws away the pending pair token.
         Main.Instance.GetSession().SetPairToken(null);
-        NetworkManager.Instance.RemoveListener(79, this.HandlePairResult);
+        NetworkManager.Instance.RemoveListener(CricketMessage.PAIR_RESULT, this.HandlePairResult);
         this.OnClose();
     }
 
     private void HandlePairResult(byte type, object o)
     {
-        NetworkManager.Instance.RemoveListener(79, this.HandlePairResult);
+        NetworkManager.Instance.RemoveListener(CricketMessage.PAIR_RESULT, this.HandlePairResult);
         OnClose();
     }
 }
