@@ -17,51 +17,49 @@ public class BagLayout : UIBehaviour
 
         float width = rt.sizeDelta.x;
         float height = rt.sizeDelta.y;
-        int num = transform.childCount;
-        // Rows equals ceil(sqrt(num)) and columns equals ceil(num / rows). For example, 5 children
-        // give 3 and 2.
-        float sqrt = Mathf.Sqrt(num);
+        int childCount = transform.childCount;
+        // columnCount equals ceil(sqrt(childCount)) and rowCount equals ceil(childCount /
+        // columnCount). For example, 5 children give 3 and 2.
+        float sqrt = Mathf.Sqrt(childCount);
         float frac = sqrt - Mathf.Floor(sqrt);
-        int rows = (int)sqrt;
+        int columnCount = (int)sqrt;
         if (frac > 0)
         {
-            ++rows;
+            ++columnCount;
         }
-        int columns = Mathf.CeilToInt((float)num / (float)rows);
-        // Cell height divides by columns and not rows, because r = i / rows is used as the
-        // vertical index.
-        float oheight = height / columns;
+        int rowCount = Mathf.CeilToInt((float)childCount / columnCount);
+        float cellHeight = height / rowCount;
         // The 0.9 leaves a 10% margin. When BaseHeight is 0 or less, children keep scale 1.
-        float sf = BaseHeight > 0 ? oheight * 0.9f / BaseHeight : 1;
-        for (int i = 0; i < num; ++i)
+        float sf = BaseHeight > 0 ? cellHeight * 0.9f / BaseHeight : 1;
+        for (int i = 0; i < childCount; ++i)
         {
             RectTransform crt = transform.GetChild(i).GetComponent<RectTransform>();
-            int c = i % rows;
-            int r = i / rows;
-            float owidth;
+            int c = i % columnCount;
+            int r = i / columnCount;
+            float cellWidth;
             // The last line may be partly filled. Its cells widen to share the full width, so 5
             // children in lines of 3 put the last 2 at width/2.
-            if (r == columns - 1)
+            if (r == rowCount - 1)
             {
-                if (num % rows == 0)
+                if (childCount % columnCount == 0)
                 {
-                    owidth = width / rows;
+                    cellWidth = width / columnCount;
                 }
                 else
                 {
-                    owidth = width / (num % rows);
+                    cellWidth = width / (childCount % columnCount);
                 }
             }
             else
             {
-                owidth = width / rows;
+                cellWidth = width / columnCount;
             }
 
             crt.pivot = new Vector2(0.5f, 0.5f);
             crt.anchorMin = new Vector2(0, 1);
             crt.anchorMax = new Vector2(0, 1);
-            crt.anchoredPosition = new Vector2((0.5f + c) * owidth, -(0.5f + r) * oheight);
-            crt.sizeDelta = new Vector2(owidth, oheight);
+            crt.anchoredPosition = new Vector2((0.5f + c) * cellWidth, -(0.5f + r) * cellHeight);
+            crt.sizeDelta = new Vector2(cellWidth, cellHeight);
             crt.localScale = new Vector3(sf, sf, 1);
         }
     }

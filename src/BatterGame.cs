@@ -63,17 +63,17 @@ public class BatterGame : MonoBehaviour
 		state = State.DONE;
 
 		// Update powerup bar
-        float fv = score;
+        float remaining = score;
         // Fills the bar in thirds: 0.8 gives green 0.3333, yellow 0.3333, red 0.1334.
         float part = 0.3333f;
 
-        PowerBar.Green = fv < part ? fv : part;
-        fv -= PowerBar.Green;
+        PowerBar.Green = remaining < part ? remaining : part;
+        remaining -= PowerBar.Green;
 
-        PowerBar.Yellow = fv < part ? fv : part;
-        fv -= PowerBar.Yellow;
+        PowerBar.Yellow = remaining < part ? remaining : part;
+        remaining -= PowerBar.Yellow;
 
-        PowerBar.Red = fv;
+        PowerBar.Red = remaining;
 
         // Update powerup text
 		Powerup.SetActive(true);
@@ -165,8 +165,7 @@ public class BatterGame : MonoBehaviour
 		shotTime -= Time.deltaTime;
 		if (shotTime < 0) {
 			// Speed is random between ShotSpeed and four thirds of it; e.g. 9 gives 9 to 12.
-			float v = ShotSpeed / 3;
-			currentShotSpeed = UnityEngine.Random.Range(ShotSpeed, ShotSpeed + v);
+			currentShotSpeed = UnityEngine.Random.Range(ShotSpeed, ShotSpeed + (ShotSpeed / 3));
 			shotStartPosition = StartPosition;
 			stateTime = 0;
 			state = State.SHOOT;

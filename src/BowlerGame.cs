@@ -104,13 +104,13 @@ public class BowlerGame : MonoBehaviour
     private void CalculateSpeedScore()
     {
 
-        float av = BowlerBall.GetAngularVelocity();
-        if (av > MAX_ANGULAR_VELOCITY) {
-            av = MAX_ANGULAR_VELOCITY;
+        float angularVelocity = BowlerBall.GetAngularVelocity();
+        if (angularVelocity > MAX_ANGULAR_VELOCITY) {
+            angularVelocity = MAX_ANGULAR_VELOCITY;
         }
 
         // Maps angular velocity 0..10 onto 0..33, floored at 3; e.g. 5 gives 16.5.
-        speedScore = av * MAX_SPEED_SCORE / MAX_ANGULAR_VELOCITY;
+        speedScore = angularVelocity * MAX_SPEED_SCORE / MAX_ANGULAR_VELOCITY;
 
         if (speedScore < MIN_SPEED_SCORE) {
             speedScore = MIN_SPEED_SCORE;
@@ -125,12 +125,12 @@ public class BowlerGame : MonoBehaviour
 			gameTime += Time.deltaTime;
 
 			// Truncation shows 5 for the first second and reaches 0 after 5 seconds.
-			int t = (int)(6 - gameTime);
-			Countdown.text = t.ToString();
+			int secondsLeft = (int)(6 - gameTime);
+			Countdown.text = secondsLeft.ToString();
 
 			CalculateSpeedScore();
 
-			if (t == 0) {
+			if (secondsLeft == 0) {
 				Debug.Log("BowlerGame - TIMEOUT");
 				
 				Animator.SetBool("OPEN", false);

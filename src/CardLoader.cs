@@ -28,8 +28,7 @@ public class CardLoader : MonoBehaviour
 		// Valid only after loading, and only for a Result with at least one frame; otherwise the
 		// indexer throws.
 		List<CardFrame> frames = resultFrames[result];
-		int i = UnityEngine.Random.Range(0, frames.Count);
-		return frames[i];
+		return frames[UnityEngine.Random.Range(0, frames.Count)];
 	}
 
 
@@ -88,11 +87,11 @@ public class CardLoader : MonoBehaviour
 
 
 
-	private void HandleLoadBatter(Texture2D frame) {
-		if (ValidName(frame.name)) {
+	private void HandleLoadBatter(Texture2D texture) {
+		if (ValidName(texture.name)) {
 			// Drops the two-character suffix, so "03_01_s" becomes "Batter/03_01"; names differing
 			// only in suffix collide and Add throws.
-			skillTextures.Add("Batter/" + frame.name[..^2], frame);
+			skillTextures.Add("Batter/" + texture.name[..^2], texture);
 		}
 	}
 
@@ -102,32 +101,32 @@ public class CardLoader : MonoBehaviour
         return name.EndsWith("_s") || name.EndsWith("_h") || name.EndsWith("_v");
     }
 
-    private void HandleLoadBowler(Texture2D frame) {
-        if (ValidName(frame.name))
+    private void HandleLoadBowler(Texture2D texture) {
+        if (ValidName(texture.name))
         {
-            skillTextures.Add("Bowler/" + frame.name[..^2], frame);
+            skillTextures.Add("Bowler/" + texture.name[..^2], texture);
 		}
 	}
  
-	private void HandleLoadFielder(Texture2D frame) {
-        if (ValidName(frame.name))
+	private void HandleLoadFielder(Texture2D texture) {
+        if (ValidName(texture.name))
         {
-			skillTextures.Add("Fielder/" + frame.name[..^2], frame);
+			skillTextures.Add("Fielder/" + texture.name[..^2], texture);
 		}
 	}
 
-	private void HandleLoadWicketkeeper(Texture2D frame) {
-        if (ValidName(frame.name))
+	private void HandleLoadWicketkeeper(Texture2D texture) {
+        if (ValidName(texture.name))
         {
-            skillTextures.Add("Wicketkeeper/" + frame.name[..^2], frame);
+            skillTextures.Add("Wicketkeeper/" + texture.name[..^2], texture);
 		}
 	}
 
 
 	public Texture2D GetSkillTexture(int skillNumber, int skillValue, int skillVariant) {
-		string tex = GetTextureString(skillNumber, skillValue, skillVariant);
+		string key = GetTextureString(skillNumber, skillValue, skillVariant);
 		// Null when no texture has this key.
-		return skillTextures.GetValueOrDefault(tex);
+		return skillTextures.GetValueOrDefault(key);
 	}
 
 	private string GetTextureString(int skillNumber, int skillValue, int skillVariant) {

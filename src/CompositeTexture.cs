@@ -289,7 +289,7 @@ public class CompositeTexture : ScriptableObject, ILoadable
                         {
                             // Alpha blend weighted by the layer's alpha and Opacity. Dividing by
                             // 256 means an alpha of 255 gives just under full weight.
-                            pixels[dp] = Color32.Lerp(pixels[dp], source[sp], ((float)source[sp].a) / 256.0f * layer.Opacity);
+                            pixels[dp] = Color32.Lerp(pixels[dp], source[sp], source[sp].a / 256.0f * layer.Opacity);
                             ++sp;
                             ++dp;
                         }

@@ -73,8 +73,8 @@ public class CricketEditImage : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         {
             // A single pointer moves the offset by its change in local position since the last
             // event.
-            Vector2 dot = position - lastPosition[id];
-            offset += dot;
+            Vector2 delta = position - lastPosition[id];
+            offset += delta;
             lastPosition[id] = position;
         }
         else
@@ -83,9 +83,7 @@ public class CricketEditImage : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             float dist = (lastPosition[0] - lastPosition[1]).magnitude;
             // Zoom scales with the current finger spread over the starting spread. Spreading twice
             // as far doubles the starting zoom.
-            float pinch = dist / initialDistance;
-
-            zoom = initialZoom * pinch;
+            zoom = initialZoom * (dist / initialDistance);
         }
 
         OnOffsetChange.Invoke();

@@ -157,15 +157,15 @@ public class FriendCodeValidator : TMP_InputValidator
         }
 
         // try that 
-        string n = text.Insert(pos, ch.ToString());
+        string newText = text.Insert(pos, ch.ToString());
         ++pos;
 
         string acc = "";
         int digs = 0;
         int dash = 0;
-        for (int i = 0; i < n.Length; ++i)
+        for (int i = 0; i < newText.Length; ++i)
         {
-            char c = n[i];
+            char c = newText[i];
             // The first three dash-separated groups may hold only letters. acc keeps the current
             // group to use as a suggestion prefix.
             if (dash <= 2)
@@ -205,7 +205,7 @@ public class FriendCodeValidator : TMP_InputValidator
         }
         if (autoSuggest)
         {
-            int words = 0;
+            int matchCount = 0;
             string s = "";
             int al = acc.Length;
             foreach (string w in friendCodeWords)
@@ -214,8 +214,8 @@ public class FriendCodeValidator : TMP_InputValidator
                 // found.
                 if (acc.Length <= w.Length && w.Substring(0, al) == acc)
                 {
-                    ++words;
-                    if (words == 1)
+                    ++matchCount;
+                    if (matchCount == 1)
                     {
                         s = w;
                     }
@@ -224,7 +224,7 @@ public class FriendCodeValidator : TMP_InputValidator
 
             // With exactly one match, the rest of the word and a dash are appended. al is stepped
             // back one so the suggestion starts from the character just typed.
-            if (words == 1)
+            if (matchCount == 1)
             {
                 --al;
                 string p = s.Substring(al, s.Length - al) + "-";
@@ -233,12 +233,12 @@ public class FriendCodeValidator : TMP_InputValidator
             }
             else
             {
-                text = n;
+                text = newText;
             }
         }
         else
         {
-            text = n;
+            text = newText;
         }
         return ch;
     }

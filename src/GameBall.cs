@@ -68,10 +68,10 @@ public class GameBall : MonoBehaviour
       float t = Time.deltaTime;
       // Horizontal drag spins about the y axis and vertical drag about x; scaling by deltaTime
       // keeps spin close across frame rates.
-      float z = -SPEED * mouseDrag.x * t;
+      float y = -SPEED * mouseDrag.x * t;
       float x = SPEED * mouseDrag.y * t;
 
-      rigid.AddTorque(new Vector3(x, z, 0f), ForceMode.VelocityChange);
+      rigid.AddTorque(new Vector3(x, y, 0f), ForceMode.VelocityChange);
       // Lifts the physics cap on spin so fast drags keep adding speed.
       rigid.maxAngularVelocity = Single.PositiveInfinity;
     }
@@ -98,8 +98,8 @@ public class GameBall : MonoBehaviour
     // Calc distance to ball
     Camera mainCamera = Camera.main;
     Vector3 from = transform.position;
-    Vector3 zero = Button.transform.position - from;
-    targetDistance = Math.Sqrt(zero.x * zero.x + zero.y * zero.y);
+    Vector3 toTarget = Button.transform.position - from;
+    targetDistance = Math.Sqrt(toTarget.x * toTarget.x + toTarget.y * toTarget.y);
 
     RaycastHit[] hits = Physics.RaycastAll(mainCamera.ScreenPointToRay(Input.mousePosition), 100f);
     // After a tap, drags are ignored and the ball stopped until Reset.

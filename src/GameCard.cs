@@ -89,14 +89,12 @@ public class GameCard : MonoBehaviour
   public void RandomInAnim()
   {
     // Upper bound is exclusive, so animation 1, 2 or 3 is chosen.
-    int r = Random.Range(1, 4);
-    SetCardAnim("IN", r);
+    SetCardAnim("IN", Random.Range(1, 4));
   }
 
   public void RandomOutAnim()
   {
-    int r = Random.Range(1, 4);
-    SetCardAnim("OUT", r);
+    SetCardAnim("OUT", Random.Range(1, 4));
   }
 
   public void SetCardAnim(string trigger, int anim)

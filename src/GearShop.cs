@@ -39,11 +39,11 @@ public class GearShop : MonoBehaviour
     }
     
     // One offer entry is created for each product the store controller knows.
-    foreach (Product pr in controller.products.all)
+    foreach (Product product in controller.products.all)
     {
       ShopOffer shopOffer = Instantiate(this.ShopOffer);
       shopOffer.transform.SetParent(OfferList.transform, false);
-      shopOffer.SetProduct(pr);
+      shopOffer.SetProduct(product);
     }
 
     animator.SetBool("OPEN", true);
@@ -106,8 +106,7 @@ public class GearShop : MonoBehaviour
       messageWidth = 700;
     }
     
-    LayoutElement layoutElement = InventoryMessage.gameObject.GetComponent<LayoutElement>();
-    layoutElement.preferredWidth = messageWidth;
+    InventoryMessage.gameObject.GetComponent<LayoutElement>().preferredWidth = messageWidth;
   }
 
   public void OnBackButton()

@@ -14,8 +14,7 @@ public class GearShopScreenHandler : CricketMenu
     {
         GearShop.BackgroundImage.color = new Color(0f, 0f, 0f, 0.25f);
         GearShop.Begin();
-        var session = GetSession();
-        GearShop.UpdateAssets(session.Assets);
+        GearShop.UpdateAssets(GetSession().Assets);
         AddNetworkListener(CricketMessage.IN_APP_PURCHASE_RESULT,
             OnInAppPurchaseResult);
     }

@@ -27,9 +27,7 @@ public class IMG2Sprite : MonoBehaviour
         Texture2D texture = LoadTexture(FilePath);
 
         // Create a new Sprite using the loaded texture
-        Sprite NewSprite = Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0, 0), PixelsPerUnit);
-
-        return NewSprite;
+        return Sprite.Create(texture, new Rect(0.0f, 0.0f, texture.width, texture.height), new Vector2(0, 0), PixelsPerUnit);
     }
 
 
@@ -43,9 +41,7 @@ public class IMG2Sprite : MonoBehaviour
             Texture2D texture = new Texture2D(2, 2);
 
             // Load binary data into texture
-            bool isLoaded = texture.LoadImage(bytes);
-
-            if (isLoaded)
+            if (texture.LoadImage(bytes))
             {
                 return texture;
             }

@@ -19,21 +19,21 @@ public class JLayout : UIBehaviour
 
         float width = rt.sizeDelta.x;
         float height = rt.sizeDelta.y;
-        int num = transform.childCount;
+        int childCount = transform.childCount;
 
-        float allWidth = 0;
-        for (int i = 0; i < num; ++i)
+        float totalWeight = 0;
+        for (int i = 0; i < childCount; ++i)
         {
             LayoutElement le = transform.GetChild(i).GetComponent<LayoutElement>();
             float lw = le == null ? 1 : le.flexibleWidth;
-            allWidth += lw;
+            totalWeight += lw;
         }
 
         // remove space for the spacers
-        width -= Spacing * (num - 1);
+        width -= Spacing * (childCount - 1);
 
         float x = 0;
-        for (int i = 0; i < num; ++i)
+        for (int i = 0; i < childCount; ++i)
         {
             Transform child = transform.GetChild(i);
             RectTransform crt = child.GetComponent<RectTransform>();
@@ -43,15 +43,15 @@ public class JLayout : UIBehaviour
 
             // For example, flexible widths of 1 and 3 over 400 give 100 and 300. If every weight
             // is 0, this divides by zero.
-            float ow = width * lw / allWidth;
+            float childWidth = width * lw / totalWeight;
 
             crt.pivot = new Vector2(0, 1);
             crt.anchorMin = new Vector2(0, 1);
             crt.anchorMax = new Vector2(0, 1);
             crt.anchoredPosition = new Vector2(x, 0);
-            crt.sizeDelta = new Vector2(ow, height);
+            crt.sizeDelta = new Vector2(childWidth, height);
 
-            x += ow;
+            x += childWidth;
             x += Spacing;
         }
     }

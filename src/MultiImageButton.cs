@@ -6,7 +6,7 @@ public class MultiImageButton : Button
     protected override void DoStateTransition(SelectionState state, bool instant)
     {
         // Any state not listed falls back to white.
-        var transition = state switch
+        var targetColor = state switch
         {
             SelectionState.Disabled => this.colors.disabledColor,
             SelectionState.Highlighted => this.colors.highlightedColor,
@@ -22,7 +22,7 @@ public class MultiImageButton : Button
         {
             // Tints every child Graphic, not just targetGraphic, ignoring timeScale and fading
             // alpha too.
-            graphic.CrossFadeColor(transition, instant ? 0f : this.colors.fadeDuration, true, true);
+            graphic.CrossFadeColor(targetColor, instant ? 0f : this.colors.fadeDuration, true, true);
         }
     }
 }

@@ -35,7 +35,7 @@ public class PortraitMenuHandler : CricketMenu
                 LoadCricketer();
                 // A server image reply reloads the cricketer, so a reset from OnResetButton shows
                 // the new texture.
-                AddNetworkListener((byte)CricketMessage.CRICKETER_IMAGE, HandleCricketerImage);
+                AddNetworkListener(CricketMessage.CRICKETER_IMAGE, HandleCricketerImage);
         }
 
         void LoadCricketer()
@@ -219,19 +219,19 @@ public class PortraitMenuHandler : CricketMenu
         /// </summary>
         private void GetRenderTexturePNG()
         {
-                RenderTexture originalTexture = null;
+                RenderTexture previousActive = null;
 
                 Camera.Render();
 
                 RenderTexture.active = RenderTexture;
 
-                Texture2D handTexture = new Texture2D(RenderTexture.width, RenderTexture.height, TextureFormat.RGBA32, false);
-                handTexture.ReadPixels(new Rect(0, 0, RenderTexture.width, RenderTexture.height), 0, 0);
-                handTexture.Apply();
+                Texture2D renderedTexture = new Texture2D(RenderTexture.width, RenderTexture.height, TextureFormat.RGBA32, false);
+                renderedTexture.ReadPixels(new Rect(0, 0, RenderTexture.width, RenderTexture.height), 0, 0);
+                renderedTexture.Apply();
 
                 // Blit writes into the same RenderTexture that was just read, which is still
                 // active, so the next ReadPixels sees the scaled image.
-                Graphics.Blit(handTexture, RenderTexture, new Vector2(1.0f, 1.5f), new Vector2(0.0f, 0.0f));
+                Graphics.Blit(renderedTexture, RenderTexture, new Vector2(1.0f, 1.5f), new Vector2(0.0f, 0.0f));
 
                 Texture2D resized = new Texture2D(256, 256, TextureFormat.RGBA32, false);
                 // Reads from the active RenderTexture, so this must happen before the active
@@ -241,7 +241,7 @@ public class PortraitMenuHandler : CricketMenu
 
                 // This local is always null here, so the active render target is cleared rather
                 // than restored.
-                RenderTexture.active = originalTexture;
+                RenderTexture.active = previousActive;
 
                 byte[] bytes = resized.EncodeToPNG();
 
@@ -253,7 +253,7 @@ public class PortraitMenuHandler : CricketMenu
 
                 SendMessage(message);
 
-                Destroy(handTexture);
+                Destroy(renderedTexture);
                 Destroy(resized);
         }
 

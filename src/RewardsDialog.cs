@@ -74,31 +74,31 @@ public class RewardsDialog : MonoBehaviour
             // message itself. This lets the loop below and the animation drive every rewarded type
             // through beforeAssets.
             if (!rewardMessage.beforeAssets.ContainsKey(assetType)) {
-                rewardMessage.beforeAssets[assetType] = (float) 0;
+                rewardMessage.beforeAssets[assetType] = 0f;
             }
         }
 
         foreach (var assetType in rewardMessage.beforeAssets.Keys) {
             var beforeCount = (int)rewardMessage.beforeAssets[assetType];
 
-            var ii = UnityEngine.GameObject.Instantiate<InventoryItem>(InventoryItemPrefab);
-            ii.name = "InventoryItem(" + assetType + "," + beforeCount + ")";
-            ii.gameObject.transform.SetParent(Inventory.transform, false);
-            ii.Set(assetType, beforeCount);
+            var item = UnityEngine.GameObject.Instantiate<InventoryItem>(InventoryItemPrefab);
+            item.name = "InventoryItem(" + assetType + "," + beforeCount + ")";
+            item.gameObject.transform.SetParent(Inventory.transform, false);
+            item.Set(assetType, beforeCount);
         }
 
         //Add items to the claim cube that the reward contains
         foreach (var assetType in rewardMessage.rewardAssets.Keys) {
             var cnt = (int)rewardMessage.rewardAssets[assetType];
 
-            var ii = UnityEngine.GameObject.Instantiate<InventoryItem>(InventoryItemPrefab);
-            ii.name = "InventoryItem(" + assetType + "," + cnt + ")";
-            ii.gameObject.transform.SetParent(Inventory.transform, false);
-            ii.Set(assetType, cnt);
+            var item = UnityEngine.GameObject.Instantiate<InventoryItem>(InventoryItemPrefab);
+            item.name = "InventoryItem(" + assetType + "," + cnt + ")";
+            item.gameObject.transform.SetParent(Inventory.transform, false);
+            item.Set(assetType, cnt);
 
             // Each reward item is parented to Inventory and then moved to Right, so it ends up
             // only on the right side.
-            ii.transform.SetParent(Right.transform, false);
+            item.transform.SetParent(Right.transform, false);
         }
     }
 
@@ -123,10 +123,10 @@ public class RewardsDialog : MonoBehaviour
 
     private void UpdateAnimation(float dt)
     {
-        var delta = dt / ANIM_DURATION;
+        var progress = dt / ANIM_DURATION;
         //Move the Reward to the Inventory
         foreach (var assetType in rewardMessage.beforeAssets.Keys) {
-            var beforeCount = (float)rewardMessage.beforeAssets[assetType];
+            var beforeCount = rewardMessage.beforeAssets[assetType];
             float rewardCount = 0f;
             if (rewardMessage.rewardAssets.ContainsKey(assetType)) {
                 rewardCount = rewardMessage.rewardAssets[assetType];
@@ -135,21 +135,21 @@ public class RewardsDialog : MonoBehaviour
             // Counts are interpolated in a straight line. For example, with before 10, reward 5
             // and half the duration gone, the inventory shows 12 and the right side shows 2, both
             // truncated.
-            var current1 = beforeCount + delta * (afterCount - beforeCount);
+            var inventoryCount = beforeCount + progress * (afterCount - beforeCount);
 
             // Update Inventory Item
-            foreach (var ii in Inventory.GetComponentsInChildren<InventoryItem>(true)) {
-                if (ii.GetAssetType().Equals(assetType)) {
-                    ii.SetAssetCount((int)current1, true);
+            foreach (var item in Inventory.GetComponentsInChildren<InventoryItem>(true)) {
+                if (item.GetAssetType().Equals(assetType)) {
+                    item.SetAssetCount((int)inventoryCount, true);
                 }
             }
 
-            var current2 = rewardCount - delta * rewardCount;
+            var rightCount = rewardCount - progress * rewardCount;
 
             // Update Right Side items
-            foreach (var ii in Right.GetComponentsInChildren<InventoryItem>(true)) {
-                if (ii.GetAssetType().Equals(assetType)) {
-                    ii.SetAssetCount((int)current2, false);
+            foreach (var item in Right.GetComponentsInChildren<InventoryItem>(true)) {
+                if (item.GetAssetType().Equals(assetType)) {
+                    item.SetAssetCount((int)rightCount, false);
                 }
             }
         }

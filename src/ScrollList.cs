@@ -52,8 +52,8 @@ public class ScrollList : MonoBehaviour, IBeginDragHandler, IDragHandler
 
     private void UpdatePosition(float deltaY)
     {
-        var yy = Scrollable.transform.localPosition.y;
-        yy += (int)(deltaY * SCROLL_SPEED);
+        var y = Scrollable.transform.localPosition.y;
+        y += (int)(deltaY * SCROLL_SPEED);
 
         var count = Scrollable.transform.childCount;
         if (count == 0) return;
@@ -64,10 +64,10 @@ public class ScrollList : MonoBehaviour, IBeginDragHandler, IDragHandler
             containerRectTransform.offsetMin.y - containerRectTransform.offsetMax.y
             ) + this.Bottom;
 
-        if (yy > bottomTop) yy = bottomTop;
-        if (yy < -this.Top) yy = -this.Top;
+        if (y > bottomTop) y = bottomTop;
+        if (y < -this.Top) y = -this.Top;
 
-        Scrollable.transform.localPosition = new Vector3(0, yy, 0);
+        Scrollable.transform.localPosition = new Vector3(0, y, 0);
     }
 
     private bool TransformMousePosition(PointerEventData eventData, out Vector2 position)

@@ -23,7 +23,7 @@ public class ShopOffer : MonoBehaviour
         foreach (var definition in product.definition.payouts) {
             var payout = GameObject.Instantiate(this.ShopOfferPayout);
             payout.transform.SetParent(PayoutList.transform, false);
-            payout.SetPayoutDefition(definition);
+            payout.SetPayoutDefinition(definition);
         }
     }
 

@@ -12,7 +12,7 @@ public class ShopOfferPayout : MonoBehaviour
     /// <summary>
     /// The same icon is used for the image and its shadow.
     /// </summary>
-    public void SetPayoutDefition(PayoutDefinition payoutDefinition)
+    public void SetPayoutDefinition(PayoutDefinition payoutDefinition)
     {
         Quantity.text = payoutDefinition.quantity.ToString();
         var tex = IAPManager.Instance.GetAssetIcon(payoutDefinition.subtype);
