@@ -51,8 +51,8 @@ class Scorer
         this.LastBallOver = 0;
         this.LastBallDelivery = -1;
         this.Clubs = new Club[2];
-        this.Clubs[0] = game.Clubs[fixture.HomeClubId];
-        this.Clubs[1] = game.Clubs[fixture.AwayClubId];
+        this.Clubs[Match.TEAM_HOME] = game.Clubs[fixture.HomeClubId];
+        this.Clubs[Match.TEAM_AWAY] = game.Clubs[fixture.AwayClubId];
         // This is the fixture's list object (a new one is given to a fixture without one), so
         // deliveries added live in HandleDeliveryMessage also land in the fixture.
         this.Deliveries = this.Fixture.Deliveries;
@@ -132,7 +132,7 @@ class Scorer
         // delivery 5 shows as 4 overs and 0 balls, not 3.6.
         this.InningsScore[Innings].Overs = delivery.Over;
         this.InningsScore[Innings].OversBalls = delivery.DeliveryNumber + 1;
-        if (this.InningsScore[Innings].OversBalls >= 6) { 
+        if (this.InningsScore[Innings].OversBalls >= Match.NUM_DELIVERIES) { 
             this.InningsScore[Innings].Overs = delivery.Over + 1;
             this.InningsScore[Innings].OversBalls = 0;
         }
@@ -518,7 +518,7 @@ class Scorer
         this.BowlingClub = this.Game.Clubs[msg.bowlingClubId];
         this.BattingClub = this.Game.Clubs[msg.battingClubId];
         // Team index 0 is the home club, matching the order used in the constructor.
-        this.BowlingTeam = (this.Clubs[0].Id == msg.bowlingClubId ? 0 : 1);
+        this.BowlingTeam = (this.Clubs[Match.TEAM_HOME].Id == msg.bowlingClubId ? Match.TEAM_HOME : Match.TEAM_AWAY);
         this.BattingTeam = 1 - this.BowlingTeam;
         this.SetInnings(msg.innings);
     }
@@ -565,7 +565,7 @@ class Scorer
     public void HandleMatchState(MatchStateMessage msg)
     {
         // Index 1 is the away club, matching Clubs[1].
-        this.TeamWonToss = msg.awayWonToss ? 1 : 0;
+        this.TeamWonToss = msg.awayWonToss ? Match.TEAM_AWAY : Match.TEAM_HOME;
         this.ChoseToBat = msg.choseToBat;
     }
 
@@ -647,29 +647,29 @@ public class Session
         List<Cricketer> sortList = new List<Cricketer>();
         foreach (Cricketer cricketer in this.Game.UserClub.Cricketers) {
             // The arrays are rebuilt on every call, so values from an earlier call never add up.
-            cricketer.SkillRank = new int[4];
-            cricketer.SkillValues = new int[4];
-            cricketer.SkillLevelPoints = new int[4];
-            cricketer.SkillDisplayValues = new int[4];
-            cricketer.SkillLevel = new int[4];
-            for (int slot = 0; slot < 4; slot++) {
-                cricketer.SkillValues[slot] = 0;
-                cricketer.SkillDisplayValues[slot] = 0;
-                for (int i = 0; i < 20; i++) {
+            cricketer.SkillRank = new int[Skill.NUM_SKILLS];
+            cricketer.SkillValues = new int[Skill.NUM_SKILLS];
+            cricketer.SkillLevelPoints = new int[Skill.NUM_SKILLS];
+            cricketer.SkillDisplayValues = new int[Skill.NUM_SKILLS];
+            cricketer.SkillLevel = new int[Skill.NUM_SKILLS];
+            for (int skill = 0; skill < Skill.NUM_SKILLS; skill++) {
+                cricketer.SkillValues[skill] = 0;
+                cricketer.SkillDisplayValues[skill] = 0;
+                for (int slot = 0; slot < Cricketer.NUM_SKILL_SLOTS; slot++) {
                     // Each of the 20 skills adds its value minus one, so a cricketer with every
                     // value at 1 rates 0.
-                    cricketer.SkillValues[slot] += cricketer.Skills[slot][i].Value - 1; //Take away 1 so 1 = 0 therefore the rating minimum is 0 (out of the highest)
-                    cricketer.SkillDisplayValues[slot] += cricketer.Skills[slot][i].Value;
+                    cricketer.SkillValues[skill] += cricketer.Skills[skill][slot].Value - 1; //Take away 1 so 1 = 0 therefore the rating minimum is 0 (out of the highest)
+                    cricketer.SkillDisplayValues[skill] += cricketer.Skills[skill][slot].Value;
                 }
                 // Five hundredths of a level per point. For example, a sum of 47 gives 235, which
                 // is level 3 with 35 points.
-                int skillDotsX100 = (int)(cricketer.SkillValues[slot] * 5d); //100 = 5 dots etc .. YOU PUT IN THE VALUE ACTUAL AND IT REVERTS BACK AS THE MULTIPLE YOUD SEE
-                cricketer.SkillLevelPoints[slot] = skillDotsX100 % 100;
-                cricketer.SkillLevel[slot] = (skillDotsX100 / 100) + 1;
+                int skillDotsX100 = (int)(cricketer.SkillValues[skill] * 5d); //100 = 5 dots etc .. YOU PUT IN THE VALUE ACTUAL AND IT REVERTS BACK AS THE MULTIPLE YOUD SEE
+                cricketer.SkillLevelPoints[skill] = skillDotsX100 % 100;
+                cricketer.SkillLevel[skill] = (skillDotsX100 / 100) + 1;
             }
             sortList.Add(cricketer);
         }
-        for (int skill = 0; skill < 4; skill++) {
+        for (int skill = 0; skill < Skill.NUM_SKILLS; skill++) {
             // The comparer reads this field, so it must be set before each sort.
             this.sortSkill = skill;
             // Sorted best first. Ties are ordered by ascending Id, so ranks are stable, and rank 0

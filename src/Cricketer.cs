@@ -23,6 +23,6 @@ public class Cricketer
     {
         // Only the outer array is made, with 4 skill types. Each inner array stays null until it
         // is filled.
-        Skills = new Skill[4][];
+        Skills = new Skill[Skill.NUM_SKILLS][];
     }
 }

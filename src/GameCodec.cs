@@ -201,10 +201,10 @@ public class GameCodec : Codec<Game>
         cricketer.ImageHash = ReadString();
         cricketer.FaceType = ReadInteger();
         cricketer.FaceParts = ReadIntegerArray();
-        cricketer.Skills[0] = ReadSkills();
-        cricketer.Skills[1] = ReadSkills();
-        cricketer.Skills[2] = ReadSkills();
-        cricketer.Skills[3] = ReadSkills();
+        cricketer.Skills[Skill.BOWLER] = ReadSkills();
+        cricketer.Skills[Skill.BATTER] = ReadSkills();
+        cricketer.Skills[Skill.WICKETKEEPER] = ReadSkills();
+        cricketer.Skills[Skill.FIELDER] = ReadSkills();
         return cricketer;
     }
 
@@ -216,10 +216,10 @@ public class GameCodec : Codec<Game>
         WriteString(cricketer.ImageHash);
         WriteInteger(cricketer.FaceType);
         WriteIntegerArray(cricketer.FaceParts);
-        WriteSkills(cricketer.Skills[0]);
-        WriteSkills(cricketer.Skills[1]);
-        WriteSkills(cricketer.Skills[2]);
-        WriteSkills(cricketer.Skills[3]);
+        WriteSkills(cricketer.Skills[Skill.BOWLER]);
+        WriteSkills(cricketer.Skills[Skill.BATTER]);
+        WriteSkills(cricketer.Skills[Skill.WICKETKEEPER]);
+        WriteSkills(cricketer.Skills[Skill.FIELDER]);
     }
 
     /// <summary>
@@ -261,8 +261,8 @@ public class GameCodec : Codec<Game>
         club.JerseyColour = ReadInteger();
         club.ArmsColour = ReadInteger();
         club.CollarColour = ReadInteger();
-        int num = ReadInteger();
-        for (int i = 0; i < num; ++i)
+        int cricketerCount = ReadInteger();
+        for (int i = 0; i < cricketerCount; ++i)
         {
             club.Cricketers.Add(ReadCricketer());
         }

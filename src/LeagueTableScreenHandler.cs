@@ -120,8 +120,7 @@ public class LeagueTableScreenHandler : CricketMenu
         {
             return 0f;
         }
-        float ov = score.Overs + score.OversBalls / 6f;
-        return score.Runs / ov;
+        return score.Runs / (score.Overs + score.OversBalls / (float)Match.NUM_DELIVERIES);
     }
 
     private string FormatScore(Score score)
@@ -143,13 +142,13 @@ public class LeagueTableScreenHandler : CricketMenu
         {
             return -1;
         }
-        float a1 = a.GetNetRunRatio();
-        float b1 = b.GetNetRunRatio();
-        if (a1 < b1)
+        float aNetRunRatio = a.GetNetRunRatio();
+        float bNetRunRatio = b.GetNetRunRatio();
+        if (aNetRunRatio < bNetRunRatio)
         {
             return 1;
         }
-        if (a1 > b1)
+        if (aNetRunRatio > bNetRunRatio)
         {
             return -1;
         }

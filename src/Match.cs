@@ -64,8 +64,8 @@ public class Match
         };
         // Club ids are used as indexes into game.Clubs, so each club's Id must equal its position
         // in that list.
-        clubs[0] = game.Clubs[msg.homeClubId];
-        clubs[1] = game.Clubs[msg.awayClubId];
+        clubs[TEAM_HOME] = game.Clubs[msg.homeClubId];
+        clubs[TEAM_AWAY] = game.Clubs[msg.awayClubId];
         autoMatch = msg.autoMatch;
     }
 

@@ -13,19 +13,19 @@ public class MatchEndScreenHandler : CricketMenu
         match = GetSession().Match;
         ScoreCard.SetActive(false);
 
-        int win = match.WinningTeam;
+        int winningTeam = match.WinningTeam;
         // The two clubs are indexed 0 and 1, so the loser is always 1 minus the winner.
-        int los = 1 - match.WinningTeam;
-        Scorer sr = match.Scorer;
+        int losingTeam = 1 - match.WinningTeam;
+        Scorer scorer = match.Scorer;
         // show forfeit
         if (match.isForfeited) {
-            TitleText.text = match.clubs[win].Name + " Wins!";
-            ScoreText.text = match.clubs[los].Name + " forefeited!";
+            TitleText.text = match.clubs[winningTeam].Name + " Wins!";
+            ScoreText.text = match.clubs[losingTeam].Name + " forefeited!";
         } else {
-            TitleText.text = match.clubs[win].Name + " Wins! - " +
-                sr.TotalScore[win].Score + "/" + sr.TotalScore[win].Wickets;
-            ScoreText.text = match.clubs[los].Name + " - " +
-                sr.TotalScore[los].Score + "/" + sr.TotalScore[los].Wickets;
+            TitleText.text = match.clubs[winningTeam].Name + " Wins! - " +
+                scorer.TotalScore[winningTeam].Score + "/" + scorer.TotalScore[winningTeam].Wickets;
+            ScoreText.text = match.clubs[losingTeam].Name + " - " +
+                scorer.TotalScore[losingTeam].Score + "/" + scorer.TotalScore[losingTeam].Wickets;
         }
     }
 

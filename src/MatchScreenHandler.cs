@@ -149,7 +149,7 @@ public class MatchScreenHandler : CricketMenu {
 
         // Team index is 0 when the user's club is the first club of the match, otherwise 1;
         // bowling, winner and auto-request checks all compare against it.
-        myTeam = match.clubs[0].Id == session.Game.UserClub.Id ? 0 : 1;
+        myTeam = match.clubs[Match.TEAM_HOME].Id == session.Game.UserClub.Id ? Match.TEAM_HOME : Match.TEAM_AWAY;
 
 		AddNetworkListener(CricketMessage.INNINGS_END, HandleInningsEnd);
 		AddNetworkListener(CricketMessage.OVER_END, HandleOverEnd);
@@ -899,7 +899,7 @@ public class MatchScreenHandler : CricketMenu {
 		}
 		else
 		{
-			LoadSkillCard(BowlerSkillCard, 0, deliveryMessage.bowlerSkillValue, deliveryMessage.bowlerSkillVariant);
+			LoadSkillCard(BowlerSkillCard, Skill.BOWLER, deliveryMessage.bowlerSkillValue, deliveryMessage.bowlerSkillVariant);
 		}
 		
         SetState(WheelState.BOWLER_SKILL);
@@ -918,7 +918,7 @@ public class MatchScreenHandler : CricketMenu {
 			}
 			else
 			{
-				LoadSkillCard(BatterSkillCard, 1, deliveryMessage.batterSkillValue, deliveryMessage.batterSkillVariant);
+				LoadSkillCard(BatterSkillCard, Skill.BATTER, deliveryMessage.batterSkillValue, deliveryMessage.batterSkillVariant);
 			}
 
             SetState(WheelState.BATTER_SKILL);

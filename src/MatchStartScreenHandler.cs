@@ -23,8 +23,8 @@ public class MatchStartScreenHandler : CricketMenu {
         }
         else
         {
-            AddLoadTotal(match.clubs[0].Cricketers.Count);
-            AddLoadTotal(match.clubs[1].Cricketers.Count);
+            AddLoadTotal(match.clubs[Match.TEAM_HOME].Cricketers.Count);
+            AddLoadTotal(match.clubs[Match.TEAM_AWAY].Cricketers.Count);
 
             SendMessage(new MatchReadyMessage());
         }
@@ -33,8 +33,8 @@ public class MatchStartScreenHandler : CricketMenu {
     void HandleMatchState(byte type, object o)
     {
         MatchStateMessage msg = (MatchStateMessage)o;
-        // States from MATCH to AUTO_REQUEST add one more expected load step before loading
-        // completes.
+        // States from STATE_PLAY to STATE_AUTO_MATCH_REQUEST add one more expected load step before
+        // loading completes.
         if (msg.state >= Match.STATE_PLAY && msg.state <= Match.STATE_AUTO_MATCH_REQUEST)
         {
             AddLoadTotal(1);
@@ -53,8 +53,8 @@ public class MatchStartScreenHandler : CricketMenu {
         Match match = GetSession().Match;
 
         // One image load is expected per cricketer of both clubs.
-        AddLoadTotal(match.clubs[0].Cricketers.Count);
-        AddLoadTotal(match.clubs[1].Cricketers.Count);
+        AddLoadTotal(match.clubs[Match.TEAM_HOME].Cricketers.Count);
+        AddLoadTotal(match.clubs[Match.TEAM_AWAY].Cricketers.Count);
     }
 
     public void HandleCricketerImage(byte type, object data)

@@ -23,7 +23,7 @@ public class MatchSummary : MonoBehaviour
 
     int battingTeam;
     // Team 0 gets the side that batted first.
-    if (scorer.TeamWonToss == 0)
+    if (scorer.TeamWonToss == Match.TEAM_HOME)
       battingTeam = (scorer.ChoseToBat) ? 0 : 1;
     else
       battingTeam = (scorer.ChoseToBat) ? 1 : 0;

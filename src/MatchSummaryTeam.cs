@@ -26,24 +26,24 @@ public class MatchSummaryTeam : MonoBehaviour
   public void Build()
   {
     Club club = scorer.Clubs[team];
-    int battingTeam;
+    int battingInnings;
     if (scorer.TeamWonToss == team)
-      battingTeam = (scorer.ChoseToBat) ? 0 : 1;
+      battingInnings = (scorer.ChoseToBat) ? 0 : 1;
     else
-      battingTeam = (scorer.ChoseToBat) ? 1 : 0;
+      battingInnings = (scorer.ChoseToBat) ? 1 : 0;
 
-    InningsScore inningsScore = scorer.InningsScore[battingTeam];
+    InningsScore inningsScore = scorer.InningsScore[battingInnings];
 
     Title.text = club.Name;
 
     // A side that has not batted yet shows blank score and empty tables.
-    if (scorer.Innings >= battingTeam)
+    if (scorer.Innings >= battingInnings)
     {
       Overs.text = inningsScore.Overs + " overs";
       Score.text = inningsScore.Score + "/" + inningsScore.Wickets;
 
-      BuildBattingTable(scorer.BatterScores[battingTeam]);
-      BuildBowlingTable(scorer.BowlerScores[battingTeam]);
+      BuildBattingTable(scorer.BatterScores[battingInnings]);
+      BuildBowlingTable(scorer.BowlerScores[battingInnings]);
     }
     else
     {

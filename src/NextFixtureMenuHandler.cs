@@ -16,39 +16,39 @@ public class NextFixtureMenuHandler : CricketMenu {
         AutoMatchButton.interactable = true;
         FullMatchButton.interactable = true;
 
-        League ul = game.UserLeague;
-        Club uc = game.UserClub;
+        League userLeague = game.UserLeague;
+        Club userClub = game.UserClub;
 
         // The next fixture is the first in league order that has no match yet and involves the
         // user's club, home or away.
-        Fixture fix = null;
-        foreach (Fixture f in ul.Fixtures)
+        Fixture nextFixture = null;
+        foreach (Fixture f in userLeague.Fixtures)
         {
             if (f.MatchId == null)
             {
-                if (f.HomeClubId == uc.Id)
+                if (f.HomeClubId == userClub.Id)
                 {
-                    fix = f;
+                    nextFixture = f;
                     break;
                 }
 
-                if (f.AwayClubId == uc.Id)
+                if (f.AwayClubId == userClub.Id)
                 {
-                    fix = f;
+                    nextFixture = f;
                     break;
                 }
             }
         }
 
         // With no fixture left, no create listener is added, so the play buttons lead nowhere.
-        if (fix == null)
+        if (nextFixture == null)
         {
             MatchText.text = "No matches remaining!";
             return;
         }
 
-        Club home = game.Clubs[fix.HomeClubId];
-        Club away = game.Clubs[fix.AwayClubId];
+        Club home = game.Clubs[nextFixture.HomeClubId];
+        Club away = game.Clubs[nextFixture.AwayClubId];
 
         MatchText.text = home.Name + "\nversus\n" + away.Name;
 

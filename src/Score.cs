@@ -10,13 +10,13 @@ public class Score
         // With no balls bowled the rate is 0, which avoids dividing by zero.
         if (Overs == 0 && OversBalls == 0) 
             return 0.0f;
-        return (float)Runs/GetDecimalOvers();
+        return Runs/GetDecimalOvers();
     }
 
     public float GetDecimalOvers()
     {
         // OversBalls counts balls in the current over out of 6. For example, 7 overs and 3 balls
         // is 7.5 overs, and 45 runs over that gives a rate of 6.0.
-        return Overs + OversBalls / 6f;
+        return Overs + OversBalls / (float)Match.NUM_DELIVERIES;
     }
 }

@@ -38,7 +38,7 @@ public class ScoreCard : MonoBehaviour
     public void LoadFromMatch(Match match)
     {
         this.Scorer = match.Scorer;
-        this.MatchFinished = match.state == 6;
+        this.MatchFinished = match.state == Match.STATE_FINISHED;
         this.Build();
         SetActive(true);
     }
@@ -73,31 +73,31 @@ public class ScoreCard : MonoBehaviour
         table.Clear();
         var scores = this.Scorer.TotalScore;
 
-        // Team 1 here means the side with the higher score. On a tie it is index 1.
-        int team1 = scores[0].Score > scores[1].Score ? 0 : 1;
-        int team2 = 1 - team1;
+        // The leading team is the side with the higher score. On a tie it is index 1.
+        int leadingTeam = scores[0].Score > scores[1].Score ? 0 : 1;
+        int trailingTeam = 1 - leadingTeam;
 
         if (this.MatchFinished){
             table.AddRow();
-            table.SetCell(0, this.Scorer.Clubs[team1].Name);
+            table.SetCell(0, this.Scorer.Clubs[leadingTeam].Name);
             table.SetCell(1, "wins");
-            table.SetCell(2, scores[team1].Score + "/" + scores[team1].Wickets);
+            table.SetCell(2, scores[leadingTeam].Score + "/" + scores[leadingTeam].Wickets);
 
             table.AddRow();
-            table.SetCell(0, this.Scorer.Clubs[team2].Name);
+            table.SetCell(0, this.Scorer.Clubs[trailingTeam].Name);
             // The T figure is one more than the leading team's score.
-            table.SetCell(1, "(" + (this.Scorer.Over+1) + "/" + this.Scorer.NumOvers + " T:" + (scores[team1].Score + 1) + ")");
-            table.SetCell(2, scores[team2].Score + "/" + scores[team2].Wickets);
+            table.SetCell(1, "(" + (this.Scorer.Over+1) + "/" + this.Scorer.NumOvers + " T:" + (scores[leadingTeam].Score + 1) + ")");
+            table.SetCell(2, scores[trailingTeam].Score + "/" + scores[trailingTeam].Wickets);
             return;
         }
 
         table.AddRow();
-        table.SetCell(0, this.Scorer.Clubs[team1].Name);
-        table.SetCell(2, scores[team1].Score + "/" + scores[team1].Wickets);
+        table.SetCell(0, this.Scorer.Clubs[leadingTeam].Name);
+        table.SetCell(2, scores[leadingTeam].Score + "/" + scores[leadingTeam].Wickets);
 
         table.AddRow();
-        table.SetCell(0, this.Scorer.Clubs[team2].Name);
-        table.SetCell(2, scores[team2].Score + "/" + scores[team2].Wickets);
+        table.SetCell(0, this.Scorer.Clubs[trailingTeam].Name);
+        table.SetCell(2, scores[trailingTeam].Score + "/" + scores[trailingTeam].Wickets);
     }
 
     private void BuildBowlingTable(int innings)
@@ -142,7 +142,7 @@ public class ScoreCard : MonoBehaviour
         table.transform.SetParent(Scrollable.transform, false);
 
         int team = this.GetInningsTeam(innings);
-        var score2 = this.Scorer.InningsScore[innings];
+        var inningsScore = this.Scorer.InningsScore[innings];
 
         table.Title = this.Scorer.Clubs[team].Name;
         table.Clear();
@@ -151,20 +151,20 @@ public class ScoreCard : MonoBehaviour
 
         int wickets = 0;
 
-        foreach (var ss in scores) {
+        foreach (var batterScore in scores) {
             table.AddRow();
-            table.SetCell(0, ss.Cricketer.Name);
-            table.SetCell(1, ss.OutDescription);
-            table.SetIntegerCell(2, ss.Runs);
-            table.SetIntegerCell(3, ss.Balls);
-            table.SetIntegerCell(4, ss.Seconds / 60);
-            table.SetIntegerCell(5, ss.Fours);
-            table.SetIntegerCell(6, ss.Sixes);
-            table.SetCell(7, string.Format("{0:F2}", (ss.StrikeRatio)));
-            if (ss.OutDescription != null) {
+            table.SetCell(0, batterScore.Cricketer.Name);
+            table.SetCell(1, batterScore.OutDescription);
+            table.SetIntegerCell(2, batterScore.Runs);
+            table.SetIntegerCell(3, batterScore.Balls);
+            table.SetIntegerCell(4, batterScore.Seconds / 60);
+            table.SetIntegerCell(5, batterScore.Fours);
+            table.SetIntegerCell(6, batterScore.Sixes);
+            table.SetCell(7, string.Format("{0:F2}", (batterScore.StrikeRatio)));
+            if (batterScore.OutDescription != null) {
                 wickets++;
             }
-            extras.Add(ss);
+            extras.Add(batterScore);
         }
         // Extras are added up across all batters in the innings. Each part that is present adds
         // text ending in ", ", and the last ", " is cut off. This only runs when Extras > 0, which
@@ -196,21 +196,21 @@ public class ScoreCard : MonoBehaviour
         string oversText = "";
         // A complete innings shows as "N OV". Otherwise it shows overs.balls, for example "12.3
         // OV".
-        if (score2.Overs == this.Scorer.NumOvers && score2.OversBalls == 0) {
-            oversText = score2.Overs + " OV";
+        if (inningsScore.Overs == this.Scorer.NumOvers && inningsScore.OversBalls == 0) {
+            oversText = inningsScore.Overs + " OV";
         } else {
-            oversText = score2.Overs + "." + score2.OversBalls + " OV";
+            oversText = inningsScore.Overs + "." + inningsScore.OversBalls + " OV";
         }
 
-        int r = extras.Runs + extras.Extras;
+        int totalRuns = extras.Runs + extras.Extras;
         // Run rate counts the balls of a partial over as sixths of an over.
-        float overs = score2.Overs + score2.OversBalls / 6f;
+        float overs = inningsScore.Overs + inningsScore.OversBalls / (float)Match.NUM_DELIVERIES;
         if (overs > 0) {
-            oversText += string.Format(" (RR: {0:F2})", ((float)r / overs));
+            oversText += string.Format(" (RR: {0:F2})", (totalRuns / overs));
         }
 
         table.SetCell(1, oversText);
-        table.SetCell(2, r + "/" + wickets);
+        table.SetCell(2, totalRuns + "/" + wickets);
     }
 
     /// <summary>
@@ -220,7 +220,7 @@ public class ScoreCard : MonoBehaviour
     private int GetInningsTeam(int innings)
     {
         int teamBatting = innings % 2;
-        if (this.Scorer.TeamWonToss != 0) {
+        if (this.Scorer.TeamWonToss != Match.TEAM_HOME) {
             teamBatting = 1 - teamBatting;
         }
         if (this.Scorer.ChoseToBat) {

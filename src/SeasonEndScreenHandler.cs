@@ -24,7 +24,6 @@ public class SeasonEndScreenHandler : CricketMenu
         }
 
         Game game = session.Game;
-        League league = game.UserLeague;
 
         Title.text = game.CountryCode.GetName() + " Cricket League" + " - " + game.Year;
 

@@ -20,13 +20,12 @@ class Skill
         // Exactly the first 20 entries are read. Each must start with four digits: two for the
         // value, then two for the variant. For example, "0712" gives value 7 and variant 12. A
         // shorter or non-numeric entry throws.
-        Skill[] result = new Skill[20];
-        for (int i = 0; i < 20; i++) {
-            string skill = values[i];
-            Skill bowlerSkill = new Skill {
-                Value = Int32.Parse(skill.Substring(0, 0 + 2)), Variant = Int32.Parse(skill.Substring(2, 2))
+        Skill[] result = new Skill[Cricketer.NUM_SKILL_SLOTS];
+        for (int i = 0; i < Cricketer.NUM_SKILL_SLOTS; i++) {
+            string entry = values[i];
+            result[i] = new Skill {
+                Value = Int32.Parse(entry.Substring(0, 0 + 2)), Variant = Int32.Parse(entry.Substring(2, 2))
             };
-            result[i] = bowlerSkill;
         }
         return result;
     }
@@ -77,7 +76,7 @@ public class CoinTossCallScreenHandler : CricketMenu
         Session session = GetSession();
         // The home club only watches the coin spin. The away club gets both coins and makes the
         // call.
-        if (session.Game.UserClub.Id == session.Match.clubs[0].Id) {
+        if (session.Game.UserClub.Id == session.Match.clubs[Match.TEAM_HOME].Id) {
             TitleText.text = "You're at home";
             StatusText.text = "Waiting for away team";
             Coin1.SetActive(true);
