@@ -50,13 +50,12 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
 
         namePlates = new List<CricketerNamePlate>();
 
-        for (int i = 0; i < 11; i++)
+        for (int i = 0; i < Match.NUM_PLAYERS; i++)
         {
             GameObject namePlate = Instantiate(NamePlate);
             namePlate.transform.SetParent(transform, false);
             namePlate.transform.localPosition = new Vector3(0f, -namePlateSize.y * i, 0f);
-            CricketerNamePlate component = namePlate.GetComponent<CricketerNamePlate>();
-            namePlates.Add(component);
+            namePlates.Add(namePlate.GetComponent<CricketerNamePlate>());
         }
 
         // -1 means no drop position is currently chosen.
@@ -88,7 +87,7 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         UpdateTeamMessage message = new UpdateTeamMessage();
         message.batterCricketerIds = new int[namePlates.Count];
         // Four bowler slots; a slot nobody holds stays 0.
-        message.bowlerCricketerIds = new int[4];
+        message.bowlerCricketerIds = new int[Match.NUM_BOWLERS];
 
         for (int i = 0; i < namePlates.Count; i++)
         {
@@ -180,13 +179,13 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         }
 
         RectTransform rectTransform = GetComponent<RectTransform>();
-        float left = mouse.x;
-        float top = -mouse.y;
-        float right = this.transform.localPosition.x;
-        float bottom = -this.transform.localPosition.y;
-        float leftBound = this.transform.localPosition.x + rectTransform.rect.width;
-        float rightBound = -this.transform.localPosition.y + namePlateSize.y * namePlates.Count;
-        return left > right && left < leftBound && top > bottom && top < rightBound;
+        float mouseX = mouse.x;
+        float mouseY = -mouse.y;
+        float rectLeft = this.transform.localPosition.x;
+        float rectTop = -this.transform.localPosition.y;
+        float rectRight = this.transform.localPosition.x + rectTransform.rect.width;
+        float rectBottom = -this.transform.localPosition.y + namePlateSize.y * namePlates.Count;
+        return mouseX > rectLeft && mouseX < rectRight && mouseY > rectTop && mouseY < rectBottom;
     }
 
     public bool IsInside(GameObject namePlate)
@@ -203,11 +202,11 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         float right = namePlate.transform.localPosition.x + otherRect.rect.width;
         float bottom = -namePlate.transform.localPosition.y + otherRect.rect.height;
         float leftBound = transform.localPosition.x;
-        float rightBound = -transform.localPosition.y;
-        float topBound = transform.localPosition.x + rectTransform.rect.width;
+        float topBound = -transform.localPosition.y;
+        float rightBound = transform.localPosition.x + rectTransform.rect.width;
         float bottomBound = -transform.localPosition.y + namePlateSize.y * namePlates.Count;
 
-        return right > leftBound && left < topBound && bottom > rightBound && top < bottomBound;
+        return right > leftBound && left < rightBound && bottom > topBound && top < bottomBound;
     }
 
     /// <summary>
@@ -217,11 +216,11 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     /// </summary>
     public CricketerCard CommitDrop()
     {
-        CricketerCard hold;
+        CricketerCard replacedCard;
 
 
         CricketerNamePlate namePlate = namePlates[orderPos];
-        hold = namePlate.GetCricketerCard();
+        replacedCard = namePlate.GetCricketerCard();
 
         if (dropCricketerCard.IsInTeam())
         {
@@ -229,7 +228,7 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
             {
                 if (namePlates[i].GetCricketer().Id == dropCricketerCard.GetCricketer().Id)
                 {
-                    namePlates[i].SetCricketerCard(i, hold);
+                    namePlates[i].SetCricketerCard(i, replacedCard);
                     break;
                 }
             }
@@ -245,7 +244,7 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
         isDirty = true;
 
 
-        return hold;
+        return replacedCard;
 
 
     }
@@ -266,10 +265,10 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
     /// </summary>
     public void UpdateDropPosition(Vector2 mouse)
     {
-        float rightBound = -transform.localPosition.y;
-        int space = (int)((-mouse.y - rightBound) / namePlateSize.y);
+        float topBound = -transform.localPosition.y;
+        int row = (int)((-mouse.y - topBound) / namePlateSize.y);
 
-        if (orderPos != space)
+        if (orderPos != row)
         {
             if (orderPos != -1)
             {
@@ -277,7 +276,7 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
                 // hidden.
                 namePlates[orderPos].gameObject.SetActive(true);
             }
-            orderPos = space;
+            orderPos = row;
             namePlates[orderPos].gameObject.SetActive(false);
             placeHolderNamePlate.transform.localPosition = new Vector2(0f, -orderPos * namePlateSize.y);
         }
@@ -377,15 +376,15 @@ public class CricketerOrder : MonoBehaviour, IPointerDownHandler, IPointerUpHand
             CricketerNamePlate endPlate = namePlates[index];
             // If the target plate already held a role, the roles trade places with the origin
             // plate.
-            int store = endPlate.GetSlot();
+            int replacedSlot = endPlate.GetSlot();
             endPlate.SetSlot(dragSlot);
 
             SlotIcon.gameObject.SetActive(false);
             dragSlot = CricketerNamePlate.SLOT_NONE;
 
-            if (store != CricketerNamePlate.SLOT_NONE)
+            if (replacedSlot != CricketerNamePlate.SLOT_NONE)
             {
-                namePlates[originalPosition].SetSlot(store);
+                namePlates[originalPosition].SetSlot(replacedSlot);
             }
 
             isDirty = true;

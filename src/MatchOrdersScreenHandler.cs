@@ -121,7 +121,7 @@ public class MatchOrdersScreenHandler : CricketMenu
     {
         int skillSelected = PlayerSelector.GetSkillView();
         // Exactly four skill buttons are assumed; SkillButtonImages needs at least four entries.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < Skill.NUM_SKILLS; i++)
         {
             if (skillSelected == i)
             {

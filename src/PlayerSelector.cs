@@ -42,7 +42,7 @@ public class PlayerSelector : MonoBehaviour,
     private CricketerNamePlate dragNamePlate; 
     private CricketerCard highlightCard;
     private State state;
-    private int skillView = 1;
+    private int skillView = Skill.BATTER;
 
     /// <summary>
     /// Cards are laid out top to bottom by list index, so card i sits at y = -cardHeight * i. Every
@@ -91,20 +91,20 @@ public class PlayerSelector : MonoBehaviour,
                 // also bowls shows slot 5.
                 for (int i = 0; i < game.Bowlers.Count; i++) {
                     if (game.Bowlers[i].Id == cricketer.Id) {
-                        namePlate.SetSlot(1 + i);
+                        namePlate.SetSlot(CricketerNamePlate.SLOT_BOWL_1 + i);
                         break;
                     }
                 }
 
                 if (game.Wicketkeeper.Id == cricketer.Id) {
-                    namePlate.SetSlot(5);
+                    namePlate.SetSlot(CricketerNamePlate.SLOT_WICKETKEEPER);
                 }
             }
         }
 
         // This sorts and repositions the cards, so the order of userClub.Cricketers only matters
         // until this call.
-        this.SetSkillView(1);
+        this.SetSkillView(Skill.BATTER);
     }
 
     private void OnPortraitClick(Cricketer cricketer)

@@ -74,9 +74,9 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
 
         Session session = GetSession();
 
-        AddNetworkListener((byte)CricketMessage.CRICKETER_IMAGE, HandleCricketerInfo);
-        AddNetworkListener((byte)CricketMessage.UPGRADE_SKILL, HandleUpgradeSkill);
-        AddNetworkListener((byte)CricketMessage.IN_APP_PURCHASE_RESULT, HandleInAppPurchaseResult);
+        AddNetworkListener(CricketMessage.CRICKETER_IMAGE, HandleCricketerInfo);
+        AddNetworkListener(CricketMessage.UPGRADE_SKILL, HandleUpgradeSkill);
+        AddNetworkListener(CricketMessage.IN_APP_PURCHASE_RESULT, HandleInAppPurchaseResult);
 
         // Loading completes after one CRICKETER_IMAGE reply per cricketer in the user's club.
         AddLoadTotal(session.Game.UserClub.Cricketers.Count);
@@ -87,9 +87,9 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
 
         // Create Game Cards
 
-        gameCards = new GameCard[20];
+        gameCards = new GameCard[Cricketer.NUM_SKILL_SLOTS];
 
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < Cricketer.NUM_SKILL_SLOTS; i++)
         {
             GameCard card = Instantiate<GameCard>(GameCardPrefab);
             card.transform.parent = SkillCards.transform;
@@ -151,7 +151,7 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
             // width.
             GetSession().UpdateCricketerStatistics();
 
-            skillView = 1;
+            skillView = Skill.BATTER;
 
             barRect = PowerBar.GetComponent<RectTransform>();
 
@@ -228,7 +228,7 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
         LeftButton.interactable = (session.CricketerIndex > 0);
         RightButton.interactable = (session.CricketerIndex < (cricketers.Count - 1));
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < Skill.NUM_SKILLS; i++)
         {
             if (i == skillView)
             {
@@ -247,9 +247,7 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
                 // Skill points are taken as a 0 to 100 range; 40 points fill 40% of the bar.
                 float ratio = cricketer.SkillLevelPoints[skillView] / 100.0f;
 
-                float newWidth = ratio * barWidth;
-
-                barRect.sizeDelta = new Vector2(newWidth, barHeight);
+                barRect.sizeDelta = new Vector2(ratio * barWidth, barHeight);
 
                 UpdateCricketer(cricketer);
                 UpdateSkillView();
@@ -263,9 +261,9 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
 
         private void UpdateCricketer(Cricketer cricketer)
     {
-        float level = 0;
+        float cardY = 0;
 
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < Cricketer.NUM_SKILL_SLOTS; i++)
         {
             Skill skill = cricketer.Skills[skillView][i];
 
@@ -279,11 +277,11 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
             // are one pitch apart and the first sits at 0; with pitch 525 card 3 is at -1575.
             if (i > 0)
             {
-                level -= spacing / 2;
+                cardY -= spacing / 2;
             }
 
-            card.transform.localPosition = new Vector3(0, level, 0);
-            level -= spacing / 2;
+            card.transform.localPosition = new Vector3(0, cardY, 0);
+            cardY -= spacing / 2;
         }
 
         SkillRank.text = "#" + (cricketer.SkillRank[skillView] + 1);
@@ -465,15 +463,15 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
         float cardHeight = card.transform.localScale.y * CARD_SPACING;
         // Scroll is clamped between 0 and the last card's offset, so the last card is the furthest
         // one that can reach the top.
-        float minY = -card.transform.localPosition.y;
+        float maxY = -card.transform.localPosition.y;
 
         if (y < 0)
         {
             y = 0;
         }
-        else if (y > minY)
+        else if (y > maxY)
         {
-            y = minY;
+            y = maxY;
         }
 
         SkillCards.transform.localPosition = new Vector3(x, y, 100);
@@ -514,7 +512,7 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
 
         GameCard card = gameCards[0];
 
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < Cricketer.NUM_SKILL_SLOTS; i++)
         {
             card = gameCards[i];
 
@@ -543,7 +541,7 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
 
         // Same slot search as GetDetent, so the loop index is the slot the view rests on, capped
         // at 19.
-        for (; skillSlot < 20; skillSlot++)
+        for (; skillSlot < Cricketer.NUM_SKILL_SLOTS; skillSlot++)
         {
             card = gameCards[skillSlot];
 
@@ -595,8 +593,8 @@ public class SquadScreenHandler : CricketMenu, IPointerDownHandler, IPointerMove
 
             // The fraction goes from 1 to 0, and lerping from the current position each frame
             // moves the cards fully onto destinationY when it reaches 0.
-            float zeroMax = smoothTime / SMOOTH_TIME;
-            float newY = Mathf.Lerp(destinationY, SkillCards.transform.localPosition.y, zeroMax);
+            float remainingFraction = smoothTime / SMOOTH_TIME;
+            float newY = Mathf.Lerp(destinationY, SkillCards.transform.localPosition.y, remainingFraction);
 
             SkillCards.transform.localPosition = new Vector3(SkillCards.transform.localPosition.x, newY, 100);
         }
