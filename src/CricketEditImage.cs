@@ -38,10 +38,8 @@ public class CricketEditImage : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
     public void OnPointerDown(PointerEventData eventData)
     {
-        // Only pointer ids 0 and 1 are tracked, because they index the two-slot lastPosition
-        // array; the left mouse button (id -1) takes slot 0, and other mouse buttons are ignored.
-        int id = eventData.pointerId == -1 ? 0 : eventData.pointerId;
-        if (id < 0 || id > 1) return;
+        int id = TrackedSlot(eventData);
+        if (id < 0) return;
         TransformMousePosition(eventData, out lastPosition[id]);
         ++touchCount;
         if (touchCount == 2)
@@ -53,18 +51,26 @@ public class CricketEditImage : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         }
     }
 
-    public void OnPointerUp(PointerEventData eventData)
+    // Only pointer ids 0 and 1 are tracked, because they index the two-slot lastPosition
+    // array; the left mouse button (id -1) takes slot 0, and other mouse buttons give -1.
+    static int TrackedSlot(PointerEventData eventData)
     {
         int id = eventData.pointerId == -1 ? 0 : eventData.pointerId;
-        if (id < 0 || id > 1) return;
+        return id < 0 || id > 1 ? -1 : id;
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+        int id = TrackedSlot(eventData);
+        if (id < 0) return;
         TransformMousePosition(eventData, out lastPosition[id]);
         --touchCount;
     }
 
     public void OnDrag(PointerEventData eventData)
     {
-        int id = eventData.pointerId == -1 ? 0 : eventData.pointerId;
-        if (id < 0 || id > 1) return;
+        int id = TrackedSlot(eventData);
+        if (id < 0) return;
 
         Vector2 position;
         TransformMousePosition(eventData, out position);
