@@ -37,6 +37,15 @@ public class MatchTests
         return Screen(host);
     }
 
+    // Home side, after the toss: one ball bowled, and the button offered again.
+    static MatchScreenHandler BowlOneBall(Host host)
+    {
+        MatchScreenHandler screen = Toss(host, false);
+        host.Execute("OnGoButton");
+        Assert.True(host.RunUntil(() => screen.GetSession().Match.Scorer.Deliveries.Count == 1 && Ready(host)));
+        return screen;
+    }
+
     // Presses Bowl or Ready whenever offered, until done.
     static bool Play(Host host, Func<bool> done) => host.RunUntil(() => (Ready(host) ? host.Execute("OnGoButton") : "") == "" && done(), 60);
 
@@ -131,9 +140,7 @@ public class MatchTests
         var (server, host) = Start("resume", "OnFullMatchButton");
         try
         {
-            MatchScreenHandler screen = Toss(host, false);
-            host.Execute("OnGoButton");
-            Assert.True(host.RunUntil(() => screen.GetSession().Match.Scorer.Deliveries.Count == 1 && Ready(host)));
+            MatchScreenHandler screen = BowlOneBall(host);
             string score = screen.BowlingScoreText.text;
             host.Quit(); // and start again
             host = new Host(UnityEngine.PlayerPrefs.FilePath);
@@ -154,9 +161,7 @@ public class MatchTests
         var (server, host) = Start("forfeit", "OnFullMatchButton");
         try
         {
-            MatchScreenHandler screen = Toss(host, false);
-            host.Execute("OnGoButton");
-            Assert.True(host.RunUntil(() => screen.GetSession().Match.Scorer.Deliveries.Count == 1 && Ready(host)));
+            BowlOneBall(host);
             Forfeit(host);
             // The summary replays the ball bowled before the forfeit.
             Scorer replay = host.Menu<ResultScreenHandler>().GetSession().MatchEndScorer;
